@@ -1,0 +1,14 @@
+namespace JobAutoCreateFee.Model
+{
+    /// <summary>
+    /// Stored audio file record; every field, including create_time, is kept as text.
+    /// </summary>
+    public class details
+    {
+        public string id { get; set; }
+        public string mbn { get; set; }
+        public string file_name { get; set; }
+        public string file_url { get; set; }
+        public string create_time { get; set; }
+    }
+}

@@ -1,0 +1,132 @@
+using Newtonsoft.Json;
+using Quartz;
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace JobCreateFee
+{
+    /// <summary>
+    /// 确认订舱定时器
+    /// </summary>
+    public class JobD7BcEdiReply : IJob
+    {
+        log4net.ILog log = log4net.LogManager.GetLogger(typeof(JobD7BcEdiReply));
+        public void Execute(IJobExecutionContext context)
+        {
+            log.Debug("Execute开始");
+            try
+            {
+                string CargosqlStr = context.JobDetail.JobDataMap.GetString("ConnectString");
+                string path = context.JobDetail.JobDataMap.GetString("BcPath");
+
+                string bcdirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BcTmp");
+                if (!System.IO.Directory.Exists(bcdirectory))
+                {
+                    System.IO.Directory.CreateDirectory(bcdirectory);
+                }
+
+                string[] files = System.IO.Directory.GetFiles(path);
+                if (files.Length > 0)
+                {
+                    foreach (var filestr in files)
+                    {
+                        FileInfo finfo = new FileInfo(filestr);
+                        string file = File.ReadAllText(filestr);
+                        string[] row = file.Split('\'');
+                        string BSNO = "";
+                        log.Debug("文件名" + finfo.Name);
+                        foreach (var s in row)
+                        {
+                            if (s.Length < 10)
+                            {
+                                continue;
+                            }
+                            log.Debug(s ?? "");
+                            string rrfstr = s.TrimStart();
+                            // Only the first three characters, the segment tag, are looked at; the
+                            // length check above keeps Substring from throwing, so any segment
+                            // under 10 characters is skipped even if it is a UCM.
+                            string sts = rrfstr.Substring(0, 3);
+                            if (sts == "UCM")
+                            {
+                                log.Debug("UCM" + s);
+                                // The element after the first '+' (index 1) becomes BSNO; with
+                                // several UCM segments the last one wins.
+                                var bnr = s.Split('+');
+                                int j = 0;
+                                foreach (string bn in bnr)
+                                {
+                                    log.Debug("UCMstr" + bn);
+                                    if (j == 1)
+                                    {
+                                        BSNO = bn;
+                                        log.Debug("业务编号：" + BSNO);
+                                    }
+                                    j++;
+                                }
+                            }
+                        }
+
+                        // A file with no UCM reference is neither recorded nor archived, so it
+                        // stays in the folder and is read again on every run.
+                        if (!string.IsNullOrEmpty(BSNO))
+                        {
+                            log.Debug("业务编号：" + BSNO);
+                            using (SqlConnection dbcon = new SqlConnection(CargosqlStr))
+                            {
+                                dbcon.Open();
+                                // The UCM value is matched against CUSTNO, and the BSNO of the
+                                // matching row is what the insert uses.
+                                var BSNOs = GETBSNO(BSNO, dbcon);
+                                string qrstr = " insert op_status (ST_ID,BSNO,STATUS,ISCOMP,COMPTIME,COMPOP,INPUTTIME,STTYPE) " +
+                                    " Select NEWID(),BSNO,'订舱已接收',1,GETDATE(),'ADMIN',GETDATE(),'1' FROM OP_SEAE WHERE BSNO=@BSNO";
+                                SqlCommand rrs = new SqlCommand(qrstr, dbcon);
+                                // Convert.ToString of the returned object, not its BSNO property,
+                                // is what binds to @BSNO.
+                                rrs.Parameters.AddWithValue("@BSNO", Convert.ToString(BSNOs));
+                                rrs.ExecuteNonQuery();
+                                dbcon.Close();
+                            }
+                            //文件复制
+                            File.Copy(filestr, Path.Combine(bcdirectory, finfo.Name));
+                            File.Delete(filestr);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex.Message);
+                log.Error(ex.StackTrace);
+            }
+        }
+
+        //通过委托编号查业务编号及状态
+        public static D7OPSEAE GETBSNO(string MBLNO, SqlConnection dbcon)
+        {
+            D7OPSEAE rtr = new D7OPSEAE();
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            sb.Append("SELECT BSNO,BSSTATUS,FEESTATUS from op_seae where CUSTNO=@CUSTNO");
+            SqlDataAdapter da = new SqlDataAdapter(sb.ToString(), dbcon);
+            da.SelectCommand.Parameters.AddWithValue("@CUSTNO", MBLNO ?? "");
+            DataTable dt = new DataTable();
+            da.Fill(dt);
+            if (dt.Rows.Count > 0)
+            {
+                foreach (DataRow row in dt.Rows)
+                {
+                    rtr.BSNO = row["BSNO"].ToString();
+                    // Convert.ToBoolean on the text form throws unless the column reads "True" or
+                    // "False", for example when it is NULL.
+                    rtr.FEESTATUS = Convert.ToBoolean(row["FEESTATUS"].ToString());
+                    rtr.BSSTATUS = Convert.ToBoolean(row["BSSTATUS"].ToString());
+                }
+            }
+            return rtr;
+        }
+    }
+}

@@ -89,7 +89,7 @@ namespace JobCreateFee
 
 
         //32位加密
-        public static string MD5Encrypt32(string password)
+        public static string ToMd5(this string password)
         {
             string str = password;
             string cl = "";

@@ -1,6 +1,7 @@
 using log4net;
 using Newtonsoft.Json;
 using Quartz;
+using System.Threading.Tasks;
 using System;
 using System.Data.SqlClient;
 using System.IO;
@@ -16,7 +17,7 @@ namespace JobCreateFee
     {
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(JobBcEdiReply));
 
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             log.Debug("Execute开始");
             try

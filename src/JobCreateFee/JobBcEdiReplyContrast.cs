@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Quartz;
+using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,7 +17,7 @@ namespace JobCreateFee
     public class JobBcEdiReplyContrast : IJob
     {
         log4net.ILog log = log4net.LogManager.GetLogger(typeof(JobBcEdiReplyContrast));
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             log.Debug("Execute开始");
             try

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Quartz;
+using System.Threading.Tasks;
 using System;
 using System.Data;
 using System.Data.SqlClient;
@@ -15,7 +16,7 @@ namespace JobCreateFee
     public class JobD7BcEdiReply : IJob
     {
         log4net.ILog log = log4net.LogManager.GetLogger(typeof(JobD7BcEdiReply));
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             log.Debug("Execute开始");
             try

@@ -3,6 +3,7 @@ using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Quartz;
+using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -20,7 +21,7 @@ namespace JobCreateFee
         public JobD7CreateFee() 
         { }
 
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             String ConnectString = context.JobDetail.JobDataMap.GetString("ConnectString");
             String ReqUrl = context.JobDetail.JobDataMap.GetString("ReqUrl");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Quartz;
+using System.Threading.Tasks;
 using log4net;
 using Newtonsoft.Json;
 using System.Data.SqlClient;
@@ -18,7 +19,7 @@ namespace JobCreateFee
     /// </summary>
     public class JobDjyFee : IJob
     {
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             log.Debug("Execute开始");
             try

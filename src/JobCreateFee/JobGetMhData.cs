@@ -1,6 +1,7 @@
 using JobAutoCreateFee.Model;
 using log4net;
 using Quartz;
+using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,7 +17,7 @@ namespace JobCreateFee
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(JobGetMhData));
 
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             try
             {

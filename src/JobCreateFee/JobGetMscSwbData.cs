@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Quartz;
+using System.Threading.Tasks;
 using System.Data;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
@@ -19,7 +20,7 @@ namespace JobCreateFee
     {
         private readonly ILog log = LogManager.GetLogger(typeof(JobGetMscSwbData));
 
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             try
             {

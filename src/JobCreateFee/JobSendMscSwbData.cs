@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Quartz;
+using System.Threading.Tasks;
 using System.Data;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
@@ -13,7 +14,7 @@ namespace JobCreateFee
     {
         private readonly ILog log = LogManager.GetLogger(typeof(JobSendMscSwbData));
 
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             try
             {

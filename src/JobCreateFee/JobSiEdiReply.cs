@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Quartz;
+using System.Threading.Tasks;
 using System.IO;
 using Newtonsoft.Json;
 using System.Data.SqlClient;
@@ -15,7 +16,7 @@ namespace JobCreateFee
     {
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(JobSiEdiReply));
 
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             log.Debug("Execute开始");
             try

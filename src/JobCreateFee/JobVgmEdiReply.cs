@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using Quartz;
+using System.Threading.Tasks;
 using System.Data;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
@@ -16,7 +17,7 @@ namespace JobCreateFee
 
         private readonly ILog log = LogManager.GetLogger(typeof(JobVgmEdiReply));
        
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             log.Debug("Execute开始");
             try

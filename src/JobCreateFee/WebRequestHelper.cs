@@ -86,7 +86,7 @@ namespace JobCreateFee
             return str_Result;
         }
 
-        public static string DoPost(string url, Dictionary<string, string> dic, int timeout = 10000)
+        public static string DoPost(string url, IDictionary<string, string> dic, int timeout = 10000)
         {
             string str_Result = "";
 

@@ -39,6 +39,7 @@ namespace System.Data.SqlClient
 
         public void Open()
         {
+            if (State == ConnectionState.Open) throw new InvalidOperationException("The connection was not closed. The connection's current state is open.");
             Inner.Open();
             Inner.CreateFunction("GETDATE", () => SqlTranslator.FormatDate(DateTime.Now), false);
             Inner.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant(), false);
@@ -197,15 +198,12 @@ namespace System.Data.SqlClient
                 reader.GetValues(values);
                 rows.Add(values);
             }
-            Type[] types = new Type[reader.FieldCount];
             for (int i = 0; i < reader.FieldCount; i++)
             {
                 string declared = null;
                 try { declared = reader.GetDataTypeName(i); } catch (InvalidOperationException) { }
-                object first = rows.Select(r => r[i]).FirstOrDefault(v => v != DBNull.Value);
-                types[i] = SqlTranslator.ClrType(declared, first);
                 string name = reader.GetName(i);
-                if (!table.Columns.Contains(name)) table.Columns.Add(name, types[i]);
+                if (!table.Columns.Contains(name)) table.Columns.Add(name, SqlTranslator.ClrType(declared, rows.Select(r => r[i])));
             }
             foreach (object[] values in rows)
             {

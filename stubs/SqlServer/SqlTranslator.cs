@@ -24,12 +24,12 @@ namespace System.Data.SqlClient
 
         public static string FormatDate(DateTime value) => value.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
 
-        /// <summary>The statements of a command text, split at semicolons outside literals.</summary>
+        /// <summary>The statements of a command text, split at semicolons outside literals and at GO lines.</summary>
         public static IEnumerable<string> Statements(string text)
         {
             List<string> literals = new List<string>();
             string masked = Mask(text, literals);
-            return masked.Split(';').Where(s => s.Trim().Length > 0).Select(s => Unmask(s, literals)).ToList();
+            return Regex.Split(masked, @";|^\s*GO\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline).Where(s => s.Trim().Length > 0).Select(s => Unmask(s, literals)).ToList();
         }
 
         public static string Translate(string statement, SqliteConnection connection, List<SqlParameter> parameters)
@@ -82,7 +82,7 @@ namespace System.Data.SqlClient
         }
 
         /// <summary>The .NET type SqlClient gives a column of this declared type (or, for an expression, of this first value).</summary>
-        public static Type ClrType(string declared, object first)
+        public static Type ClrType(string declared, IEnumerable<object> values)
         {
             string type = Regex.Replace(declared ?? "", @"\(.*\)", "").Trim().ToLowerInvariant();
             switch (type)
@@ -98,13 +98,11 @@ namespace System.Data.SqlClient
                 case "uniqueidentifier": return typeof(Guid);
                 case "char": case "nchar": case "varchar": case "nvarchar": case "ntext": return typeof(string);
             }
-            switch (first)
-            {
-                case long number: return number >= int.MinValue && number <= int.MaxValue ? typeof(int) : typeof(long);
-                case double _: return typeof(decimal);
-                case byte[] _: return typeof(byte[]);
-                default: return typeof(string);
-            }
+            List<object> present = values.Where(v => v != DBNull.Value).ToList();
+            if (present.Count == 0 || present.Any(v => v is string)) return typeof(string);
+            if (present.Any(v => v is byte[])) return typeof(byte[]);
+            if (present.Any(v => v is double)) return typeof(decimal);
+            return present.All(v => (long)v >= int.MinValue && (long)v <= int.MaxValue) ? typeof(int) : typeof(long);
         }
 
         public static object Convert(object value, Type type)

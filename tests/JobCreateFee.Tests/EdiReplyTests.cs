@@ -1,6 +1,5 @@
 using System.Data;
 using System.Diagnostics;
-using System.Net;
 using System.Net.Sockets;
 
 namespace JobCreateFee.Tests
@@ -172,10 +171,7 @@ namespace JobCreateFee.Tests
 
             public FtpServer(string root)
             {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                Port = JobTestHelper.FreePort();
                 process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i 127.0.0.1 -p {Port} -d {root} -u {User} -P {Password} -w")
                 {
                     RedirectStandardError = true,

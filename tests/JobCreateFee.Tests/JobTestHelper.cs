@@ -1,6 +1,8 @@
 using System.Collections.Specialized;
 using System.Data;
 using System.Data.SqlClient;
+using System.Net;
+using System.Net.Sockets;
 using Quartz;
 using Quartz.Impl;
 using Quartz.Impl.Matchers;
@@ -87,6 +89,15 @@ namespace JobCreateFee.Tests
         }
 
         public static object Scalar(string connectString, string sql) => Query(connectString, sql).Rows[0][0];
+
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
 
         public static string InBaseDirectory(string folder, string fileName) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder, fileName);
     }

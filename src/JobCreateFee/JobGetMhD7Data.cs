@@ -598,12 +598,12 @@ namespace JobCreateFee
         /// <summary>
         /// Loads the local container type table for matching booking codes. CTNID becomes CTNCODE,
         /// CTN becomes CTNALL, and the MHEDI column becomes EDICODE. Uses the caller's connection
-        /// as it is, because Fill opens and closes it when it is closed.
+        /// as it is, because Fill opens and closes it when it is closed. Each type takes its own MHEDI code.
         /// </summary>
         public static List<CtnTypeCode> GetCtnCodeList(SqlConnection dbcon)
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append("Select CTNID,CTNTYPE,CTNSIZE,CTN,(SELECT TOP 1 EDICODE FROM code_ctn_edi WHERE EDINAME='MHEDI') MHEDI ");
+            builder.Append("Select CTNID,CTNTYPE,CTNSIZE,CTN,(SELECT TOP 1 EDICODE FROM code_ctn_edi WHERE EDINAME='MHEDI' AND CTNID=code_ctn.CTNID) MHEDI ");
             builder.Append(" from code_ctn ");
 
             List<CtnTypeCode> cl = new List<CtnTypeCode>();

@@ -105,9 +105,11 @@ namespace System.Data.SqlClient
             return present.All(v => (long)v >= int.MinValue && (long)v <= int.MaxValue) ? typeof(int) : typeof(long);
         }
 
+        /// <summary>The value as SqlClient reads it; '' reads as 1900-01-01 from a datetime column, as SQL Server stores it.</summary>
         public static object Convert(object value, Type type)
         {
             if (value == null || value == DBNull.Value) return DBNull.Value;
+            if (type == typeof(DateTime) && "".Equals(value)) return new DateTime(1900, 1, 1);
             if (type == typeof(string)) return System.Convert.ToString(value, CultureInfo.InvariantCulture);
             if (type == typeof(bool) && value is string text) return text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase);
             if (type == typeof(DateTime) && value is string date) return DateTime.Parse(date, CultureInfo.InvariantCulture);

@@ -11,9 +11,76 @@ CREATE TABLE op_seae (
     SHIPAGENCY varchar(100) NULL,
     YARD varchar(100) NULL,
     AGENTID varchar(100) NULL,
+    SERVICECONTRACTNO varchar(50) NULL,
+    HSCODE varchar(20) NULL,
+    LANE varchar(50) NULL,
+    REMARK varchar(500) NULL,
+    VESSEL varchar(50) NULL,
+    VOYNO varchar(20) NULL,
+    PORTLOAD varchar(100) NULL,
+    PORTDISCHARGE varchar(100) NULL,
+    DESTINATION varchar(100) NULL,
+    SERVICE varchar(20) NULL,
+    BLFRT varchar(20) NULL,
+    DESCRIPTION varchar(1000) NULL,
+    MARKS varchar(1000) NULL,
     PKGS int NULL,
     KGS decimal(18,4) NULL,
-    CBM decimal(18,4) NULL
+    CBM decimal(18,4) NULL,
+    KINDPKGS varchar(20) NULL,
+    NOPKGS varchar(50) NULL,
+    GROSSWEIGHT varchar(50) NULL,
+    MEASUREMENT varchar(50) NULL,
+    CNTRTOTAL varchar(200) NULL,
+    PORTLOADID varchar(20) NULL,
+    PORTDISCHARGEID varchar(20) NULL,
+    DESTINATIONID varchar(20) NULL,
+    SHIPPER varchar(1000) NULL,
+    CONSIGNEE varchar(1000) NULL,
+    NOTIFYPARTY varchar(1000) NULL,
+    CNTR1 int NULL,
+    CNTR2 int NULL,
+    CNTR4 int NULL,
+    CNTR5 int NULL,
+    CNTR6 int NULL,
+    CNTR7 int NULL,
+    CNTR9 int NULL,
+    TEU int NULL
+);
+CREATE TABLE op_seae_billmanage (
+    BSNO varchar(50) NOT NULL PRIMARY KEY,
+    REMARK varchar(500) NULL,
+    VESSEL varchar(50) NULL,
+    VOYNO varchar(20) NULL,
+    PORTLOAD varchar(100) NULL,
+    PORTDISCHARGE varchar(100) NULL,
+    DESTINATION varchar(100) NULL,
+    SERVICE varchar(20) NULL,
+    BLFRT varchar(20) NULL,
+    DESCRIPTION varchar(1000) NULL,
+    MARKS varchar(1000) NULL,
+    PKGS int NULL,
+    KGS decimal(18,4) NULL,
+    CBM decimal(18,4) NULL,
+    KINDPKGS varchar(20) NULL,
+    NOPKGS varchar(50) NULL,
+    GROSSWEIGHT varchar(50) NULL,
+    MEASUREMENT varchar(50) NULL,
+    CNTRTOTAL varchar(200) NULL,
+    PORTLOADID varchar(20) NULL,
+    PORTDISCHARGEID varchar(20) NULL,
+    DESTINATIONID varchar(20) NULL,
+    SHIPPER varchar(1000) NULL,
+    CONSIGNEE varchar(1000) NULL,
+    NOTIFYPARTY varchar(1000) NULL,
+    CNTR1 int NULL,
+    CNTR2 int NULL,
+    CNTR4 int NULL,
+    CNTR5 int NULL,
+    CNTR6 int NULL,
+    CNTR7 int NULL,
+    CNTR9 int NULL,
+    TEU int NULL
 );
 CREATE TABLE op_ctn (
     CTN_ID varchar(50) NOT NULL PRIMARY KEY,
@@ -114,6 +181,20 @@ CREATE TABLE code_ctn (
     CTNTYPE varchar(20) NULL,
     CTNSIZE varchar(10) NULL,
     CTN varchar(20) NULL
+);
+CREATE TABLE code_ctn_edi (
+    CTNID varchar(50) NOT NULL,
+    EDINAME varchar(20) NOT NULL,
+    EDICODE varchar(20) NULL
+);
+CREATE TABLE code_service_edi (
+    SERVICE varchar(20) NOT NULL,
+    EDINAME varchar(20) NOT NULL,
+    EDICODE varchar(20) NULL
+);
+CREATE TABLE code_frt (
+    FRT varchar(20) NOT NULL PRIMARY KEY,
+    MHEDI varchar(50) NULL
 );
 CREATE TABLE code_fee (
     FeeCode varchar(20) NOT NULL PRIMARY KEY,

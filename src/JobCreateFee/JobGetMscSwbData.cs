@@ -40,6 +40,10 @@ namespace JobCreateFee
                 log.Debug(string.Format("请求超时：{0}", timeout));
 
                 string TempPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TempPath");
+                if (!Directory.Exists(TempPath))
+                {
+                    Directory.CreateDirectory(TempPath);
+                }
 
                 SqlConnection conn_nass = new SqlConnection(connStrFile);
 
@@ -309,7 +313,7 @@ namespace JobCreateFee
         public bool Guadan(string mainNo, string bsno, string filetype,string filename_src, SqlConnection dbcon, SqlConnection connStrFile,out string  guadanPath, bool isAddMblNoAsFilePre = false)
         {
             guadanPath = ""; 
-            filename_src = filename_src.Replace("/", "\\");
+            filename_src = filename_src.Replace('/', Path.DirectorySeparatorChar);
             bool isSuccess = true;
             try
             {
@@ -411,8 +415,8 @@ namespace JobCreateFee
                 DirectoryInfo dir = new DirectoryInfo(RemotePathName);
                 string mm = DateTime.Today.ToString("yyyyMM");
 
-                string checkMblDir = RemotePathName + "\\" + mm + "\\" + mblNo;
-                string checkDir = RemotePathName + "\\" + mm + "\\" + mblNo.Trim() + "\\" + filetype;
+                string checkMblDir = RemotePathName + Path.DirectorySeparatorChar + mm + Path.DirectorySeparatorChar + mblNo;
+                string checkDir = RemotePathName + Path.DirectorySeparatorChar + mm + Path.DirectorySeparatorChar + mblNo.Trim() + Path.DirectorySeparatorChar + filetype;
                 string checkName = isAddMblNoAsFilePre ? mblNo.Trim() + "_" + fileName : fileName;
                 if (!IsInsideFolder(RemotePathName, checkMblDir) || !IsInsideFolder(RemotePathName, checkDir)
                     || !IsInsideFolder(checkDir, Path.Combine(checkDir, checkName)))
@@ -421,20 +425,20 @@ namespace JobCreateFee
                     return false;
                 }
 
-                if (!Directory.Exists(RemotePathName + "\\" + mm))
+                if (!Directory.Exists(RemotePathName + Path.DirectorySeparatorChar + mm))
                 {
 
-                    Directory.CreateDirectory(RemotePathName + "\\" + mm);
+                    Directory.CreateDirectory(RemotePathName + Path.DirectorySeparatorChar + mm);
                 
                 }
                 log.Debug("开始上传NASS2");
-                if (!Directory.Exists(RemotePathName + "\\" + mm + "\\" + mblNo))
+                if (!Directory.Exists(RemotePathName + Path.DirectorySeparatorChar + mm + Path.DirectorySeparatorChar + mblNo))
                 {
                  
-                    Directory.CreateDirectory(RemotePathName + "\\" + mm + "\\" + mblNo);
+                    Directory.CreateDirectory(RemotePathName + Path.DirectorySeparatorChar + mm + Path.DirectorySeparatorChar + mblNo);
                     log.Debug("开始上传NASS3");
                 }
-                string ftppath = RemotePathName + "\\" + mm + "\\" + mblNo.Trim() + "\\" + filetype;
+                string ftppath = RemotePathName + Path.DirectorySeparatorChar + mm + Path.DirectorySeparatorChar + mblNo.Trim() + Path.DirectorySeparatorChar + filetype;
                 if (!Directory.Exists(ftppath))
                 {
                     Directory.CreateDirectory(ftppath);
@@ -443,7 +447,7 @@ namespace JobCreateFee
                 {
                     fileName = mblNo.Trim() + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + fileName;
                 }
-                newpath = ftppath + "\\" + fileName;
+                newpath = ftppath + Path.DirectorySeparatorChar + fileName;
                 log.Debug("开始上传NASS路径" + newpath);
                 
                 //copy文件到远程

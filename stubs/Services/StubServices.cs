@@ -7,6 +7,11 @@
 //   POST /charge         the charging service (KFURL): billing, so it answers unpaid (code 402)
 //                        unless a test's own call sets ChargingAccepts; each request is appended to
 //                        charges.jsonl
+//   POST /crawl          the crawl service (ReqUrl): {"type":"search","data":[rows]} answers, per row,
+//                        code 1 with the details of waybills/<mbn>.* when the folder holds one, else
+//                        code 0; {"type":"issue","data":[rows]} appends the rows as one line to
+//                        issues.jsonl
+//   GET  /waybill/NAME   the bytes of waybills/NAME, the file_url of a found waybill
 // Start: dotnet run --project stubs/Services -- PORT DATAFOLDER
 using System.Net;
 using System.Text;
@@ -58,7 +63,7 @@ namespace Services
                 byte[] answer;
                 try
                 {
-                    answer = Answer(context.Request.Url.AbsolutePath, body, context.Request.QueryString);
+                    answer = Answer(context.Request.Url.AbsolutePath, body);
                 }
                 catch (Exception ex)
                 {
@@ -71,10 +76,12 @@ namespace Services
             }
         }
 
-        private byte[] Answer(string path, string body, System.Collections.Specialized.NameValueCollection query)
+        private byte[] Answer(string path, string body)
         {
+            if (path.StartsWith("/waybill/")) return File.ReadAllBytes(Path.Combine(data, "waybills", Path.GetFileName(WebUtility.UrlDecode(path.Substring(9)))));
             switch (path)
             {
+                case "/crawl": return Text(Crawl(body));
                 case "/bill/list": return Text(BillList(Form(body)["compid"]));
                 case "/bill/results": return Text(Record("bill-results.jsonl", JArray.Parse(body)));
                 case "/charge": return Text(Charge(JObject.Parse(body)));
@@ -117,6 +124,51 @@ namespace Services
             Record("charges.jsonl", request);
             if ((string)request["command"] != "expend") return "{\"code\":400,\"msg\":\"unknown command\"}";
             return ChargingAccepts ? "{\"code\":200,\"msg\":\"扣费成功\"}" : "{\"code\":402,\"msg\":\"余额不足\"}";
+        }
+
+        private string Crawl(string body)
+        {
+            JObject request;
+            try
+            {
+                request = JObject.Parse(body);
+            }
+            catch (JsonReaderException ex)
+            {
+                return new JObject { ["code"] = "400", ["msg"] = ex.Message }.ToString();
+            }
+            if (!(request["data"] is JArray rows)) return "{\"code\":\"400\",\"msg\":\"data is not an array\"}";
+            switch ((string)request["type"])
+            {
+                case "issue":
+                    Record("issues.jsonl", rows);
+                    return "{\"code\":\"200\",\"msg\":\"ok\"}";
+                case "search":
+                    return new JObject { ["code"] = "200", ["msg"] = "ok", ["data"] = new JArray(rows.Select(row => Waybill((string)row["mbn"]))) }.ToString();
+                default:
+                    return "{\"code\":\"400\",\"msg\":\"unknown type\"}";
+            }
+        }
+
+        private JObject Waybill(string mbn)
+        {
+            string folder = Path.Combine(data, "waybills");
+            string file = Directory.Exists(folder) ? Directory.GetFiles(folder).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == mbn) : null;
+            if (file == null) return new JObject { ["mbn"] = mbn, ["code"] = 0 };
+            string name = Path.GetFileName(file);
+            return new JObject
+            {
+                ["mbn"] = mbn,
+                ["code"] = 1,
+                ["details"] = new JObject
+                {
+                    ["id"] = mbn,
+                    ["mbn"] = mbn,
+                    ["file_name"] = name,
+                    ["file_url"] = listener.Prefixes.First() + "waybill/" + Uri.EscapeDataString(name),
+                    ["create_time"] = File.GetLastWriteTime(file).ToString("yyyy-MM-dd HH:mm:ss"),
+                },
+            };
         }
 
         public void Dispose()

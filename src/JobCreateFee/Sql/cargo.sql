@@ -209,3 +209,14 @@ CREATE TABLE t_code_currency (
     币别 varchar(10) NOT NULL PRIMARY KEY,
     汇率 decimal(18,6) NULL
 );
+CREATE TABLE t_sys_parameters_value (
+    VL_ID int NOT NULL PRIMARY KEY,
+    参数值 varchar(200) NULL
+);
+CREATE TABLE t_op_file (
+    FID int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    编号 varchar(30) NULL,
+    文件类型 varchar(50) NULL,
+    备注 varchar(10) NULL,
+    大小 int NULL
+);

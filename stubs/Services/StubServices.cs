@@ -12,6 +12,9 @@
 //                        code 0; {"type":"issue","data":[rows]} appends the rows as one line to
 //                        issues.jsonl
 //   GET  /waybill/NAME   the bytes of waybills/NAME, the file_url of a found waybill
+//   POST /booking        the booking service (ReqUrl): form content {assignBeginTime, assignEndTime}
+//                        answers the bookings of bookings/*.json whose assignTime (the same
+//                        milliseconds) is after assignBeginTime (when given) and up to assignEndTime
 // Start: dotnet run --project stubs/Services -- PORT DATAFOLDER
 using System.Net;
 using System.Text;
@@ -82,6 +85,7 @@ namespace Services
             switch (path)
             {
                 case "/crawl": return Text(Crawl(body));
+                case "/booking": return Text(Bookings(Form(body)["content"]));
                 case "/bill/list": return Text(BillList(Form(body)["compid"]));
                 case "/bill/results": return Text(Record("bill-results.jsonl", JArray.Parse(body)));
                 case "/charge": return Text(Charge(JObject.Parse(body)));
@@ -124,6 +128,25 @@ namespace Services
             Record("charges.jsonl", request);
             if ((string)request["command"] != "expend") return "{\"code\":400,\"msg\":\"unknown command\"}";
             return ChargingAccepts ? "{\"code\":200,\"msg\":\"扣费成功\"}" : "{\"code\":402,\"msg\":\"余额不足\"}";
+        }
+
+        private string Bookings(string content)
+        {
+            JObject window;
+            try
+            {
+                window = JObject.Parse(content);
+            }
+            catch (JsonReaderException ex)
+            {
+                return new JObject { ["flag"] = false, ["code"] = "400", ["msg"] = ex.Message }.ToString();
+            }
+            if (window["assignEndTime"] == null) return "{\"flag\":false,\"code\":\"400\",\"msg\":\"assignEndTime is missing\"}";
+            long begin = (long?)window["assignBeginTime"] ?? long.MinValue, end = (long)window["assignEndTime"];
+            string folder = Path.Combine(data, "bookings");
+            IEnumerable<JObject> bookings = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.json").OrderBy(f => f).Select(f => JObject.Parse(File.ReadAllText(f))) : new JObject[0];
+            JArray found = new JArray(bookings.Where(b => (long)b["assignTime"] > begin && (long)b["assignTime"] <= end));
+            return new JObject { ["flag"] = true, ["code"] = "200", ["msg"] = "", ["data"] = found }.ToString();
         }
 
         private string Crawl(string body)

@@ -25,15 +25,12 @@ namespace System.Data.SqlClient
 
         public SqlConnection(string connectionString)
         {
-            ConnectionString = connectionString;
             string file = connectionString.Split(';')
                 .Select(part => part.Split(new[] { '=' }, 2))
                 .Where(pair => pair.Length == 2 && pair[0].Trim().Equals("Data Source", StringComparison.OrdinalIgnoreCase))
                 .Select(pair => pair[1].Trim()).FirstOrDefault();
             Inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = file, Mode = SqliteOpenMode.ReadWriteCreate }.ToString());
         }
-
-        public string ConnectionString { get; }
 
         public ConnectionState State => Inner.State;
 
@@ -60,7 +57,7 @@ namespace System.Data.SqlClient
         public void Dispose() => Close();
     }
 
-    public sealed class SqlTransaction : IDisposable
+    public sealed class SqlTransaction
     {
         private readonly SqlConnection connection;
         internal readonly SqliteTransaction Inner;
@@ -80,8 +77,6 @@ namespace System.Data.SqlClient
             action();
             if (connection.CurrentTransaction == this) connection.CurrentTransaction = null;
         }
-
-        public void Dispose() => Inner.Dispose();
     }
 
     public sealed class SqlParameter
@@ -92,9 +87,9 @@ namespace System.Data.SqlClient
             Value = value;
         }
 
-        public string ParameterName { get; set; }
+        public string ParameterName { get; }
 
-        public object Value { get; set; }
+        public object Value { get; }
     }
 
     public sealed class SqlParameterCollection
@@ -110,8 +105,6 @@ namespace System.Data.SqlClient
         }
 
         public void AddRange(SqlParameter[] values) => Items.AddRange(values);
-
-        public void Clear() => Items.Clear();
     }
 
     public sealed class SqlCommand : IDisposable
@@ -173,7 +166,7 @@ namespace System.Data.SqlClient
             {
                 foreach (string statement in SqlTranslator.Statements(CommandText))
                 {
-                    string sql = SqlTranslator.Translate(statement, Connection.Inner, Parameters.Items);
+                    string sql = SqlTranslator.Translate(statement, Connection.Inner);
                     using (SqliteCommand command = Connection.Inner.CreateCommand())
                     {
                         command.CommandText = sql;
@@ -221,7 +214,7 @@ namespace System.Data.SqlClient
         public void Dispose() { }
     }
 
-    public sealed class SqlDataAdapter : IDisposable
+    public sealed class SqlDataAdapter
     {
         public SqlDataAdapter(SqlCommand selectCommand)
         {
@@ -231,7 +224,7 @@ namespace System.Data.SqlClient
         public SqlDataAdapter(string selectCommandText, SqlConnection selectConnection)
             : this(new SqlCommand(selectCommandText, selectConnection)) { }
 
-        public SqlCommand SelectCommand { get; set; }
+        public SqlCommand SelectCommand { get; }
 
         /// <summary>Like SqlClient's, it opens a closed connection and closes it again.</summary>
         public int Fill(DataTable dataTable)
@@ -254,7 +247,5 @@ namespace System.Data.SqlClient
             DataTable table = dataSet.Tables.Contains(srcTable) ? dataSet.Tables[srcTable] : dataSet.Tables.Add(srcTable);
             return Fill(table);
         }
-
-        public void Dispose() { }
     }
 }

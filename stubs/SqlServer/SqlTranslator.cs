@@ -32,14 +32,14 @@ namespace System.Data.SqlClient
             return Regex.Split(masked, @";|^\s*GO\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline).Where(s => s.Trim().Length > 0).Select(s => Unmask(s, literals)).ToList();
         }
 
-        public static string Translate(string statement, SqliteConnection connection, List<SqlParameter> parameters)
+        public static string Translate(string statement, SqliteConnection connection)
         {
             List<string> literals = new List<string>();
             string sql = Mask(statement, literals);
             Match exec = Exec.Match(sql);
             if (exec.Success)
             {
-                return Translate(Procedure(exec, literals, connection), connection, parameters);
+                return Translate(Procedure(exec, literals, connection), connection);
             }
             sql = Regex.Replace(sql, @"\bisnull\s*\(", "ifnull(", Options);
             sql = Regex.Replace(sql, @"\bint\s+identity\s*\(\s*1\s*,\s*1\s*\)(\s+not\s+null)?(\s+primary\s+key)?", "INTEGER PRIMARY KEY AUTOINCREMENT", Options);

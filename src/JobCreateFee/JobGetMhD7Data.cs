@@ -598,7 +598,7 @@ namespace JobCreateFee
         /// <summary>
         /// Loads the local container type table for matching booking codes. CTNID becomes CTNCODE,
         /// CTN becomes CTNALL, and the MHEDI column becomes EDICODE. Uses the caller's connection
-        /// as it is, because Fill opens and closes it when it is closed. Each type takes its own MHEDI code.
+        /// as it is, because Fill opens and closes it when it is closed.
         /// </summary>
         public static List<CtnTypeCode> GetCtnCodeList(SqlConnection dbcon)
         {

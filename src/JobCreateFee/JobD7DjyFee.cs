@@ -61,12 +61,8 @@ namespace JobCreateFee
                             oCon.Open();
                             foreach (JsonFeeResponse res in Responselist2)
                             {
-                                // A bill number with no op_seae row leaves BSNO null, not "", so
-                                // the != "" check passes and the bill is still processed with a
-                                // null BSNO; only a row whose BSNO is actually empty is reported
-                                // as locked.
                                 D7OPSEAE opseae = GETBSNO(res.MBLNO, oCon);
-                                if (opseae.BSNO != "" && opseae.FEESTATUS==false)
+                                if (!string.IsNullOrEmpty(opseae.BSNO) && opseae.FEESTATUS==false)
                                 {
                                   //是否是删除费用表
                                     if (!string.IsNullOrEmpty(res.CANCEL_NO))

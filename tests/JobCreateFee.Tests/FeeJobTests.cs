@@ -113,6 +113,8 @@ namespace JobCreateFee.Tests
                 { ReceiveId: 'R1', MBLNO: 'MBL0001', INVOICE_NO: 'INV0001', DATA: [
                     { FEECODE: 'THC', AMOUNT: '1,000', CURRENCY: 'USD', COUNT: '2', UNIT: 'UNI', RATE: '500', CTNALL: '40HC' } ] },
                 { ReceiveId: 'R2', MBLNO: 'MBL0002', INVOICE_NO: 'INV0002', DATA: [
+                    { FEECODE: 'THC', AMOUNT: '10', CURRENCY: 'USD', COUNT: '1', UNIT: 'FIX', RATE: '10', CTNALL: '' } ] },
+                { ReceiveId: 'R3', MBLNO: 'MBL9999', INVOICE_NO: 'INV0003', DATA: [
                     { FEECODE: 'THC', AMOUNT: '10', CURRENCY: 'USD', COUNT: '1', UNIT: 'FIX', RATE: '10', CTNALL: '' } ] } ]");
             using (services)
             {
@@ -127,7 +129,7 @@ namespace JobCreateFee.Tests
                 DataTable fees = JobTestHelper.Query(db, "select BSNO, FEENAME, UNIT, UNITPRICE, QUANTITY, AMOUNT, CURRENCY, EXCHANGERATE, ENTEROPERATOR, DELIVERYNO from ch_fee");
                 Assert.Single(fees.Rows);
                 Assert.Equal(new object[] { "BS0001", "码头操作费", "40HC", 500m, 2m, 1000m, "USD", 7.1m, "DJY", "INV0001" }, fees.Rows[0].ItemArray);
-                Assert.Equal("R1:True:;R2:False:费用状态已锁定 不允许插入费用！", Results(services));
+                Assert.Equal("R1:True:;R2:False:费用状态已锁定 不允许插入费用！;R3:False:费用状态已锁定 不允许插入费用！", Results(services));
 
                 JObject charge = (JObject)services.Recorded("charges.jsonl").Single();
                 string signed = string.Concat((string)charge["reqId"], "CUST01", "expend", "7", "0", (string)charge["data"]["bsno"], "MBL0001", (string)charge["timestamp"], "KEY01");

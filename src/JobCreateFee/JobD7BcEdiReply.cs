@@ -86,8 +86,8 @@ namespace JobCreateFee
                                 string qrstr = " insert op_status (ST_ID,BSNO,STATUS,ISCOMP,COMPTIME,COMPOP,INPUTTIME,STTYPE) " +
                                     " Select NEWID(),BSNO,'订舱已接收',1,GETDATE(),'ADMIN',GETDATE(),'1' FROM OP_SEAE WHERE BSNO=@BSNO";
                                 SqlCommand rrs = new SqlCommand(qrstr, dbcon);
-                                // The BSNO of the returned object binds to @BSNO.
-                                rrs.Parameters.AddWithValue("@BSNO", BSNOs.BSNO);
+                                // The BSNO of the returned object, or "" when no order matched, binds to @BSNO.
+                                rrs.Parameters.AddWithValue("@BSNO", BSNOs.BSNO ?? "");
                                 rrs.ExecuteNonQuery();
                                 dbcon.Close();
                             }

@@ -36,10 +36,8 @@ namespace JobCreateFee
                     {
                         FileInfo fileinfo = new FileInfo(fileName);
                         String data = File.ReadAllText(fileName);
-                        // Only line feeds are removed; carriage returns stay and can sit at the
-                        // start of a segment, so that segment's first three characters are no
-                        // longer "UCM".
-                        data = data.Replace("\n", "");
+                        // Line feeds and carriage returns are removed, so no segment starts with one.
+                        data = data.Replace("\n", "").Replace("\r", "");
                         // Segments are split on the apostrophe terminator, e.g.
                         // "UNB+...'UCM+AB123+...'" gives a segment "UCM+AB123+...".
                         string[] arr = data.Split('\'');

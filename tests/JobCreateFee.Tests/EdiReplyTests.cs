@@ -39,6 +39,7 @@ namespace JobCreateFee.Tests
             string db = JobTestHelper.Database("cargo", "insert into t_op_seae (编号, 业务编号) values ('SE0001', 'BH20260001')");
             string siPath = JobTestHelper.TempFolder();
             string file = Reply(siPath, "UCM+BH20260001+SI0001:D:95B:UN+1'\n");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("\n", "\r\n"));
 
             await JobTestHelper.Run<JobSiEdiReply>(Settings(db, "SiPath", siPath));
 
@@ -74,6 +75,7 @@ namespace JobCreateFee.Tests
             string db = JobTestHelper.Database("d7", "insert into op_seae (BSNO, CUSTNO, BSSTATUS, FEESTATUS) values ('BS0001', 'CUST0001', 1, 0), ('BS0002', 'CUST0002', 0, 0)");
             string bcPath = JobTestHelper.TempFolder();
             string file = Reply(bcPath, "UCM+CUST0001+REPLY0001:D:95B:UN+1'\n");
+            string unknown = Reply(bcPath, "UCM+CUST9999+REPLY0002:D:95B:UN+1'\n");
 
             await JobTestHelper.Run<JobD7BcEdiReply>(Settings(db, "BcPath", bcPath));
 
@@ -81,6 +83,8 @@ namespace JobCreateFee.Tests
             Assert.Single(status.Rows);
             Assert.Equal(new object[] { "BS0001", "订舱已接收", true, "ADMIN" }, status.Rows[0].ItemArray);
             Assert.True(File.Exists(JobTestHelper.InBaseDirectory("BcTmp", Path.GetFileName(file))));
+            Assert.True(File.Exists(JobTestHelper.InBaseDirectory("BcTmp", Path.GetFileName(unknown))));
+            Assert.Empty(Directory.GetFiles(bcPath));
         }
 
         [Fact]

@@ -258,6 +258,8 @@ namespace JobCreateFee
                                                     {
                                                         Ctn NewCtn = new Ctn();
                                                         NewCtn.Ctnid = Ctnid;
+                                                        NewCtn.Cntrno = ContainerNumber;
+                                                        NewCtn.Sealno = SealNumber;
                                                         // When the booking code has no mapping, the raw code
                                                         // goes into CTNALL and CTNCODE, and size and type
                                                         // stay null; the insert stores those nulls as empty

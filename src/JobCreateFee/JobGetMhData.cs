@@ -220,6 +220,8 @@ namespace JobCreateFee
                                                 {
                                                     Ctn NewCtn = new Ctn();
                                                     NewCtn.Ctnid = Ctnid;
+                                                    NewCtn.Cntrno = CTNCODE;
+                                                    NewCtn.Sealno = SealNumber;
                                                     if (CtnType != null)
                                                     {
                                                         NewCtn.CTNALL = CtnType.CTNALL;

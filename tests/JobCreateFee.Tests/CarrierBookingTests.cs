@@ -32,10 +32,10 @@ namespace JobCreateFee.Tests
 
             await Run<JobGetMhData>(db, CarrierDatabase(), "select 编号, 主提单号, '' BSTYPE from t_op_seae");
 
-            DataTable ctn = JobTestHelper.Query(db, "select 代码, 尺寸, 箱型, 数量, TEU, 表现形式, 件数, 包装, 重量, 尺码 from t_op_ctn where 编号='SE26000001' order by CTN_ID");
+            DataTable ctn = JobTestHelper.Query(db, "select 代码, 尺寸, 箱型, 数量, TEU, 表现形式, 箱号, 封号, 件数, 包装, 重量, 尺码 from t_op_ctn where 编号='SE26000001' order by CTN_ID");
             Assert.Equal(2, ctn.Rows.Count);
-            Assert.Equal(new object[] { "40HC", "40", "HC", 1, 1, "40HC", 30, "CTNS", 3000m, 10m }, ctn.Rows[0].ItemArray);
-            Assert.Equal(new object[] { "20GP", "20", "GP", 1, 1, "20GP", 5, "CTNS", 800m, 2.25m }, ctn.Rows[1].ItemArray);
+            Assert.Equal(new object[] { "40HC", "40", "HC", 1, 1, "40HC", "TGHU1000001", "S1", 30, "CTNS", 3000m, 10m }, ctn.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "20GP", "20", "GP", 1, 1, "20GP", "TGHU2000002", "S2", 5, "CTNS", 800m, 2.25m }, ctn.Rows[1].ItemArray);
             DataRow seae = JobTestHelper.Query(db, "select * from t_op_seae").Rows[0];
             Assert.Equal(new object[] { "SC001", "NOTE", "EVER GIVEN", "001E", "Shanghai", "Los Angeles", "Chicago,IL", "CY-CY", "预付", "TOYS", "N/M", "9503", "CTNS", "AEX1" },
                 new[] { "运费协议号", "备注", "船名", "航次", "装货港", "卸货港", "目的地", "运输条款", "付费方式", "货物描述", "唛头", "运输方式", "包装", "船公司航线" }.Select(c => seae[c]));
@@ -77,10 +77,10 @@ namespace JobCreateFee.Tests
 
             await Run<JobGetMhD7Data>(db, CarrierDatabase(), "select BSNO, MBLNO, '' BSTYPE from op_seae");
 
-            DataTable ctn = JobTestHelper.Query(db, "select CTNCODE, SIZE, CTN, CTNNUM, TEU, CTNALL, PKGS, KINDPKGS, KGS, CBM from op_ctn where BSNO='BS26000001' order by CTNALL desc");
+            DataTable ctn = JobTestHelper.Query(db, "select CTNCODE, SIZE, CTN, CTNNUM, TEU, CTNALL, CNTRNO, SEALNO, PKGS, KINDPKGS, KGS, CBM from op_ctn where BSNO='BS26000001' order by CTNALL desc");
             Assert.Equal(2, ctn.Rows.Count);
-            Assert.Equal(new object[] { "C40HC", "40", "HC", 1, 1, "40HC", 30, "CTNS", 3000m, 10m }, ctn.Rows[0].ItemArray);
-            Assert.Equal(new object[] { "C20GP", "20", "GP", 1, 1, "20GP", 5, "CTNS", 800m, 2.25m }, ctn.Rows[1].ItemArray);
+            Assert.Equal(new object[] { "C40HC", "40", "HC", 1, 1, "40HC", "TGHU1000001", "S1", 30, "CTNS", 3000m, 10m }, ctn.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "C20GP", "20", "GP", 1, 1, "20GP", "TGHU2000002", "S2", 5, "CTNS", 800m, 2.25m }, ctn.Rows[1].ItemArray);
             DataRow seae = JobTestHelper.Query(db, "select * from op_seae").Rows[0];
             Assert.Equal(new object[] { "SC001", "EVER GIVEN", "001E", "Chicago,IL", "CY-CY", "预付", "9503", "AEX1", 35, 3800m, 12.25m, "35CTNS", "40HC*1 20GP*1" },
                 new[] { "SERVICECONTRACTNO", "VESSEL", "VOYNO", "DESTINATION", "SERVICE", "BLFRT", "HSCODE", "LANE", "PKGS", "KGS", "CBM", "NOPKGS", "CNTRTOTAL" }.Select(c => seae[c]));

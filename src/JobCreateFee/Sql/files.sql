@@ -1,5 +1,5 @@
 CREATE TABLE t_op_file_items (
-    FID int IDENTITY(1,1) NOT NULL,
+    FID int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     编号 varchar(30) NULL,
     名称 varchar(200) NULL,
     大小 int NULL,

@@ -1,6 +1,7 @@
 using System.Data;
 using System.Net;
 using System.Text;
+using System.Xml.Linq;
 using Services;
 
 namespace JobCreateFee.Tests
@@ -18,6 +19,11 @@ namespace JobCreateFee.Tests
             ["RequestTimeout"] = "10",
         };
 
+        /// <summary>The QuerySql that quartz_jobs.xml gives the job.</summary>
+        private static string ConfiguredQuery(string job) => XDocument.Load(Path.Combine(AppContext.BaseDirectory, "quartz_jobs.xml")).Descendants()
+            .Single(e => e.Name.LocalName == "job" && e.Elements().First().Value == job).Descendants()
+            .Single(e => e.Name.LocalName == "entry" && e.Elements().First().Value == "QuerySql").Elements().Last().Value;
+
         [Fact]
         public async Task JobGetMscSwbData_FilesTheFoundWaybillInTheDocumentFolder()
         {
@@ -32,7 +38,9 @@ namespace JobCreateFee.Tests
             int port = JobTestHelper.FreePort();
             using (new StubServices(port, data))
             {
-                await JobTestHelper.Run<JobGetMscSwbData>(Settings(db, files, "select 订舱单号 mbn from t_op_seae", "http://127.0.0.1:" + port + "/crawl"));
+                // The second run finds the waybill filed and neither fetches nor records it again.
+                await JobTestHelper.Run<JobGetMscSwbData>(Settings(db, files, ConfiguredQuery("JobGetMscSwbData"), "http://127.0.0.1:" + port + "/crawl"));
+                await JobTestHelper.Run<JobGetMscSwbData>(Settings(db, files, ConfiguredQuery("JobGetMscSwbData"), "http://127.0.0.1:" + port + "/crawl"));
             }
 
             string folder = Path.Combine(documents, DateTime.Today.ToString("yyyyMM"), "MBL0001", "Seaway挂单");
@@ -82,16 +90,16 @@ namespace JobCreateFee.Tests
         [Fact]
         public async Task JobSendMscSwbData_SendsTheQueryRowsAsAnIssueAndNothingWithoutRows()
         {
-            string db = JobTestHelper.Database("cargo", Orders);
+            string db = JobTestHelper.Database("cargo", Orders + "insert into t_op_file (编号, 文件类型, 大小) values ('SE0001', 'Seaway挂单', 0), ('SE0002', 'Seaway挂单', 1)");
             string data = JobTestHelper.TempFolder();
             int port = JobTestHelper.FreePort();
             using (StubServices services = new StubServices(port, data))
             {
                 string url = "http://127.0.0.1:" + port + "/crawl";
-                await JobTestHelper.Run<JobSendMscSwbData>(Settings(db, "", "select 订舱单号 mbn, 编号 bsno from t_op_seae order by 编号", url));
+                await JobTestHelper.Run<JobSendMscSwbData>(Settings(db, "", ConfiguredQuery("JobSendMscSwbData"), url));
                 await JobTestHelper.Run<JobSendMscSwbData>(Settings(db, "", "select 订舱单号 mbn from t_op_seae where 1=0", url));
 
-                Assert.Equal("[{\"mbn\":\"MBL0001\",\"bsno\":\"SE0001\"},{\"mbn\":\"MBL0002\",\"bsno\":\"SE0002\"}]", Assert.Single(services.Recorded("issues.jsonl")).ToString(Newtonsoft.Json.Formatting.None));
+                Assert.Equal("[{\"mbn\":\"MBL0001\"}]", Assert.Single(services.Recorded("issues.jsonl")).ToString(Newtonsoft.Json.Formatting.None));
             }
         }
     }

@@ -35,59 +35,66 @@ namespace JobCreateFee
                     foreach (string fileName in files)
                     {
 
-                        FileInfo fileinfo = new FileInfo(fileName);
-                        String data = File.ReadAllText(fileName);
-                        // Line breaks are kept here, so a segment may begin with "\r\n"; TrimStart
-                        // below strips them before the tag is checked.
-                        string[] arr = data.Split('\'');
-                        string strbh = "";//业务编号
-                        string boxnumbertype = "";
-                        log.Debug("文件名" + fileinfo.Name );
-                        foreach (string str in arr)
+                        try
                         {
-                            // Segments under 10 characters are skipped, so a short segment such as
-                            // "UCM+A1" is never read. This also keeps Substring(0, 3) from failing
-                            // on a segment that is mostly whitespace.
-                            if (str.Length < 10) { continue; }
-                            log.Debug(str ?? "");
-                            string strtype = str.TrimStart().Substring(0, 3);
-                            if (strtype == "UCM")
+                            FileInfo fileinfo = new FileInfo(fileName);
+                            String data = File.ReadAllText(fileName);
+                            // Line breaks are kept here, so a segment may begin with "\r\n"; TrimStart
+                            // below strips them before the tag is checked.
+                            string[] arr = data.Split('\'');
+                            string strbh = "";//业务编号
+                            string boxnumbertype = "";
+                            log.Debug("文件名" + fileinfo.Name );
+                            foreach (string str in arr)
                             {
-                                log.Debug("UCM" + str);
-                                string[] strucm = str.Split('+');
-                                int index = 0;
-                                foreach (string strdata in strucm)
+                                // Segments under 10 characters are skipped, so a short segment such as
+                                // "UCM+A1" is never read. This also keeps Substring(0, 3) from failing
+                                // on a segment that is mostly whitespace.
+                                if (str.Length < 10) { continue; }
+                                log.Debug(str ?? "");
+                                string strtype = str.TrimStart().Substring(0, 3);
+                                if (strtype == "UCM")
                                 {
-                                    log.Debug("UCMstr" + strdata);
-                                    // Index 1 is the element after "UCM"; if several UCM segments
-                                    // exist, the last one's value is used.
-                                    if (index == 1)
+                                    log.Debug("UCM" + str);
+                                    string[] strucm = str.Split('+');
+                                    int index = 0;
+                                    foreach (string strdata in strucm)
                                     {
-                                        strbh = strdata;
-                                        log.Debug("业务编号：" + strbh);
+                                        log.Debug("UCMstr" + strdata);
+                                        // Index 1 is the element after "UCM"; if several UCM segments
+                                        // exist, the last one's value is used.
+                                        if (index == 1)
+                                        {
+                                            strbh = strdata;
+                                            log.Debug("业务编号：" + strbh);
+                                        }
+                                        index += 1;
                                     }
-                                    index += 1;
                                 }
                             }
-                        }
 
-                        if (!string.IsNullOrEmpty(strbh))
-                        {
-                            log.Debug("业务编号："+ strbh);
-                            using (SqlConnection con = new SqlConnection(ConnectString))
+                            if (!string.IsNullOrEmpty(strbh))
                             {
-                                con.Open();
-                                string upStr = " update t_op_seae set  订舱状态='已接收' where 业务编号=@bh";
-                                SqlCommand upCommand = new SqlCommand(upStr, con);
-                                upCommand.Parameters.AddWithValue("@bh", strbh);
-                                upCommand.ExecuteNonQuery();
-                                con.Close();
+                                log.Debug("业务编号："+ strbh);
+                                using (SqlConnection con = new SqlConnection(ConnectString))
+                                {
+                                    con.Open();
+                                    string upStr = " update t_op_seae set  订舱状态='已接收' where 业务编号=@bh";
+                                    SqlCommand upCommand = new SqlCommand(upStr, con);
+                                    upCommand.Parameters.AddWithValue("@bh", strbh);
+                                    upCommand.ExecuteNonQuery();
+                                    con.Close();
+                                }
+                                // A file of the same name already in BcTmp, such as a resent reply,
+                                // is overwritten.
+                                File.Copy(fileName, Path.Combine(strTmpPath, fileinfo.Name), true);
+                                File.Delete(fileName);
                             }
-                            // File.Copy throws if the name already exists in BcTmp; this aborts
-                            // the loop after the update has run, and the source file is not
-                            // deleted.
-                            File.Copy(fileName, Path.Combine(strTmpPath, fileinfo.Name));
-                            File.Delete(fileName);
+                        }
+                        catch (Exception err)
+                        {
+                            log.Error(err.Message);
+                            log.Error(err.StackTrace);
                         }
                     }
                 }

@@ -35,65 +35,73 @@ namespace JobCreateFee
                 {
                     foreach (var filestr in files)
                     {
-                        FileInfo finfo = new FileInfo(filestr);
-                        string file = File.ReadAllText(filestr);
-                        string[] row = file.Split('\'');
-                        string BSNO = "";
-                        log.Debug("文件名" + finfo.Name);
-                        foreach (var s in row)
+                        try
                         {
-                            if (s.Length < 10)
+                            FileInfo finfo = new FileInfo(filestr);
+                            string file = File.ReadAllText(filestr);
+                            string[] row = file.Split('\'');
+                            string BSNO = "";
+                            log.Debug("文件名" + finfo.Name);
+                            foreach (var s in row)
                             {
-                                continue;
-                            }
-                            log.Debug(s ?? "");
-                            string rrfstr = s.TrimStart();
-                            // Only the first three characters, the segment tag, are looked at; the
-                            // length check above keeps Substring from throwing, so any segment
-                            // under 10 characters is skipped even if it is a UCM.
-                            string sts = rrfstr.Substring(0, 3);
-                            if (sts == "UCM")
-                            {
-                                log.Debug("UCM" + s);
-                                // The element after the first '+' (index 1) becomes BSNO; with
-                                // several UCM segments the last one wins.
-                                var bnr = s.Split('+');
-                                int j = 0;
-                                foreach (string bn in bnr)
+                                if (s.Length < 10)
                                 {
-                                    log.Debug("UCMstr" + bn);
-                                    if (j == 1)
+                                    continue;
+                                }
+                                log.Debug(s ?? "");
+                                string rrfstr = s.TrimStart();
+                                // Only the first three characters, the segment tag, are looked at; the
+                                // length check above keeps Substring from throwing, so any segment
+                                // under 10 characters is skipped even if it is a UCM.
+                                string sts = rrfstr.Substring(0, 3);
+                                if (sts == "UCM")
+                                {
+                                    log.Debug("UCM" + s);
+                                    // The element after the first '+' (index 1) becomes BSNO; with
+                                    // several UCM segments the last one wins.
+                                    var bnr = s.Split('+');
+                                    int j = 0;
+                                    foreach (string bn in bnr)
                                     {
-                                        BSNO = bn;
-                                        log.Debug("业务编号：" + BSNO);
+                                        log.Debug("UCMstr" + bn);
+                                        if (j == 1)
+                                        {
+                                            BSNO = bn;
+                                            log.Debug("业务编号：" + BSNO);
+                                        }
+                                        j++;
                                     }
-                                    j++;
                                 }
                             }
-                        }
 
-                        // A file with no UCM reference is neither recorded nor archived, so it
-                        // stays in the folder and is read again on every run.
-                        if (!string.IsNullOrEmpty(BSNO))
-                        {
-                            log.Debug("业务编号：" + BSNO);
-                            using (SqlConnection dbcon = new SqlConnection(CargosqlStr))
+                            // A file with no UCM reference is neither recorded nor archived, so it
+                            // stays in the folder and is read again on every run.
+                            if (!string.IsNullOrEmpty(BSNO))
                             {
-                                dbcon.Open();
-                                // The UCM value is matched against CUSTNO, and the BSNO of the
-                                // matching row is what the insert uses.
-                                var BSNOs = GETBSNO(BSNO, dbcon);
-                                string qrstr = " insert op_status (ST_ID,BSNO,STATUS,ISCOMP,COMPTIME,COMPOP,INPUTTIME,STTYPE) " +
-                                    " Select NEWID(),BSNO,'订舱已接收',1,GETDATE(),'ADMIN',GETDATE(),'1' FROM OP_SEAE WHERE BSNO=@BSNO";
-                                SqlCommand rrs = new SqlCommand(qrstr, dbcon);
-                                // The BSNO of the returned object, or "" when no order matched, binds to @BSNO.
-                                rrs.Parameters.AddWithValue("@BSNO", BSNOs.BSNO ?? "");
-                                rrs.ExecuteNonQuery();
-                                dbcon.Close();
+                                log.Debug("业务编号：" + BSNO);
+                                using (SqlConnection dbcon = new SqlConnection(CargosqlStr))
+                                {
+                                    dbcon.Open();
+                                    // The UCM value is matched against CUSTNO, and the BSNO of the
+                                    // matching row is what the insert uses.
+                                    var BSNOs = GETBSNO(BSNO, dbcon);
+                                    string qrstr = " insert op_status (ST_ID,BSNO,STATUS,ISCOMP,COMPTIME,COMPOP,INPUTTIME,STTYPE) " +
+                                        " Select NEWID(),BSNO,'订舱已接收',1,GETDATE(),'ADMIN',GETDATE(),'1' FROM OP_SEAE WHERE BSNO=@BSNO";
+                                    SqlCommand rrs = new SqlCommand(qrstr, dbcon);
+                                    // The BSNO of the returned object, or "" when no order matched, binds to @BSNO.
+                                    rrs.Parameters.AddWithValue("@BSNO", BSNOs.BSNO ?? "");
+                                    rrs.ExecuteNonQuery();
+                                    dbcon.Close();
+                                }
+                                //文件复制
+                                File.Copy(filestr, Path.Combine(bcdirectory, finfo.Name), true);
+                                File.Delete(filestr);
                             }
-                            //文件复制
-                            File.Copy(filestr, Path.Combine(bcdirectory, finfo.Name));
-                            File.Delete(filestr);
+                        }
+                        catch (Exception ex)
+                        {
+                            log.Error(ex.Message);
+                            log.Error(ex.StackTrace);
                         }
                     }
                 }
@@ -120,10 +128,9 @@ namespace JobCreateFee
                 foreach (DataRow row in dt.Rows)
                 {
                     rtr.BSNO = row["BSNO"].ToString();
-                    // Convert.ToBoolean on the text form throws unless the column reads "True" or
-                    // "False", for example when it is NULL.
-                    rtr.FEESTATUS = Convert.ToBoolean(row["FEESTATUS"].ToString());
-                    rtr.BSSTATUS = Convert.ToBoolean(row["BSSTATUS"].ToString());
+                    // A NULL status reads as false.
+                    rtr.FEESTATUS = row["FEESTATUS"] != DBNull.Value && Convert.ToBoolean(row["FEESTATUS"].ToString());
+                    rtr.BSSTATUS = row["BSSTATUS"] != DBNull.Value && Convert.ToBoolean(row["BSSTATUS"].ToString());
                 }
             }
             return rtr;

@@ -34,56 +34,62 @@ namespace JobCreateFee
                 {
                     foreach (string fileName in files)
                     {
-                        FileInfo fileinfo = new FileInfo(fileName);
-                        String data = File.ReadAllText(fileName);
-                        // Line feeds and carriage returns are removed, so no segment starts with one.
-                        data = data.Replace("\n", "").Replace("\r", "");
-                        // Segments are split on the apostrophe terminator, e.g.
-                        // "UNB+...'UCM+AB123+...'" gives a segment "UCM+AB123+...".
-                        string[] arr = data.Split('\'');
-                        string strbh = "";//业务编号
-                        foreach (string str in arr)
+                        try
                         {
-                            if (str.Length < 3) { continue; }
-                            string strtype = str.Substring(0, 3); ;
-                            // With several UCM segments the last one wins, since strbh is
-                            // overwritten each time.
-                            if (strtype == "UCM")
+                            FileInfo fileinfo = new FileInfo(fileName);
+                            String data = File.ReadAllText(fileName);
+                            // Line feeds and carriage returns are removed, so no segment starts with one.
+                            data = data.Replace("\n", "").Replace("\r", "");
+                            // Segments are split on the apostrophe terminator, e.g.
+                            // "UNB+...'UCM+AB123+...'" gives a segment "UCM+AB123+...".
+                            string[] arr = data.Split('\'');
+                            string strbh = "";//业务编号
+                            foreach (string str in arr)
                             {
-                                string[] strucm = str.Split('+');
-                                int index = 0;
-                                foreach (string strdata in strucm)
+                                if (str.Length < 3) { continue; }
+                                string strtype = str.Substring(0, 3); ;
+                                // With several UCM segments the last one wins, since strbh is
+                                // overwritten each time.
+                                if (strtype == "UCM")
                                 {
-                                    // The element after the tag is the business number:
-                                    // "UCM+AB123+X" gives "AB123".
-                                    if (index == 1)
+                                    string[] strucm = str.Split('+');
+                                    int index = 0;
+                                    foreach (string strdata in strucm)
                                     {
-                                        strbh = strdata;
+                                        // The element after the tag is the business number:
+                                        // "UCM+AB123+X" gives "AB123".
+                                        if (index == 1)
+                                        {
+                                            strbh = strdata;
+                                        }
+                                        index += 1;
                                     }
-                                    index += 1;
                                 }
                             }
-                        }
 
-                        // Files with no UCM segment, or with an empty second element, are left in
-                        // place.
-                        if (!string.IsNullOrEmpty(strbh))
-                        {
-                            log.Debug("业务编号：" + strbh);
-                            using (SqlConnection con = new SqlConnection(ConnectString))
+                            // Files with no UCM segment, or with an empty second element, are left in
+                            // place.
+                            if (!string.IsNullOrEmpty(strbh))
                             {
-                                con.Open();
-                                string upStr = " update t_op_seae set  确认状态='已接收' where 业务编号=@bh";
-                                SqlCommand upCommand = new SqlCommand(upStr, con);
-                                upCommand.Parameters.AddWithValue("@bh", strbh);
-                                upCommand.ExecuteNonQuery();
-                                con.Close();
+                                log.Debug("业务编号：" + strbh);
+                                using (SqlConnection con = new SqlConnection(ConnectString))
+                                {
+                                    con.Open();
+                                    string upStr = " update t_op_seae set  确认状态='已接收' where 业务编号=@bh";
+                                    SqlCommand upCommand = new SqlCommand(upStr, con);
+                                    upCommand.Parameters.AddWithValue("@bh", strbh);
+                                    upCommand.ExecuteNonQuery();
+                                    con.Close();
+                                }
+                                // A file of the same name already in SiTmp is overwritten.
+                                File.Copy(fileName, Path.Combine(strTmpPath, fileinfo.Name), true);
+                                File.Delete(fileName);
                             }
-                            // File.Copy throws if SiTmp already holds a file of that name; the
-                            // catch below then ends the whole run, so the remaining files wait for
-                            // the next run while the database row is already updated.
-                            File.Copy(fileName, Path.Combine(strTmpPath, fileinfo.Name));
-                            File.Delete(fileName);
+                        }
+                        catch (Exception err)
+                        {
+                            log.Error(err.Message);
+                            log.Error(err.StackTrace);
                         }
                     }
                 }

@@ -90,63 +90,71 @@ namespace JobCreateFee
                 {
                     foreach (var ediFile in ediFiles)
                     {
-                        FileInfo ediFileinfo = new FileInfo(ediFile);
-                        string ediConent = File.ReadAllText(ediFile);
-                        string[] edilist = ediConent.Split('\'');
-                        string bm = "", ctn = "",tmp="";
-         
-                        log.Debug("文件名" + ediFileinfo.Name);
-                        foreach (string elem in edilist)
+                        try
                         {
-                            if (elem.Length < 10) continue;
-                            log.Debug(elem??"");
-                            string en = elem.TrimStart().Substring(0, 3);
-                            if (en == "RFF")
+                            FileInfo ediFileinfo = new FileInfo(ediFile);
+                            string ediConent = File.ReadAllText(ediFile);
+                            string[] edilist = ediConent.Split('\'');
+                            string bm = "", ctn = "",tmp="";
+         
+                            log.Debug("文件名" + ediFileinfo.Name);
+                            foreach (string elem in edilist)
                             {
-                                log.Debug("RFF"+elem);
-                                string[] conditions = elem.Split('+');
-                                int i = 0;
-                                foreach (var condstr in conditions)
+                                if (elem.Length < 10) continue;
+                                log.Debug(elem??"");
+                                string en = elem.TrimStart().Substring(0, 3);
+                                if (en == "RFF")
                                 {
-                                    log.Debug("RFFstr" + condstr);
-                                    if (i == 1)
+                                    log.Debug("RFF"+elem);
+                                    string[] conditions = elem.Split('+');
+                                    int i = 0;
+                                    foreach (var condstr in conditions)
                                     {
-                                        if (condstr.IndexOf("BM:") >= 0)
+                                        log.Debug("RFFstr" + condstr);
+                                        if (i == 1)
                                         {
-                                            bm = condstr.Replace("BM:", "").Trim();
-                                            log.Debug("业务编号：" + bm);
-                                        }
-                                        if (condstr.IndexOf("EQ:") >= 0)
-                                        {
+                                            if (condstr.IndexOf("BM:") >= 0)
+                                            {
+                                                bm = condstr.Replace("BM:", "").Trim();
+                                                log.Debug("业务编号：" + bm);
+                                            }
+                                            if (condstr.IndexOf("EQ:") >= 0)
+                                            {
 
-                                            ctn = condstr.Replace("EQ:", "").Trim();
-                                            log.Debug("箱号：" + ctn);
+                                                ctn = condstr.Replace("EQ:", "").Trim();
+                                                log.Debug("箱号：" + ctn);
+                                            }
                                         }
+                                        i++;
                                     }
-                                    i++;
                                 }
                             }
-                        }
 
-                        if (!string.IsNullOrEmpty(bm) && !string.IsNullOrEmpty(ctn))
-                        {
-                            log.Debug("业务编号： " + bm + " 箱号:" + ctn);
-                            using (SqlConnection dbcon = new SqlConnection(connStr))
+                            if (!string.IsNullOrEmpty(bm) && !string.IsNullOrEmpty(ctn))
                             {
-                                dbcon.Open();
-                                string sqlupdctn = " update t_op_ctn set  VGM状态='接收成功' where 箱号=@ctn and 编号 in (select 编号 from t_op_seae where 主提单号=@bm)"; 
-                                SqlCommand cmdctn = new SqlCommand(sqlupdctn, dbcon);
-                                cmdctn.Parameters.AddWithValue("@ctn", ctn);
-                                cmdctn.Parameters.AddWithValue("@bm", bm);
-                                cmdctn.ExecuteNonQuery();
-                                sqlupdctn = " update t_op_seae set  VGM状态='接收成功' from t_op_seae t left join (select 编号,sum(CASE WHEN VGM状态='接收成功' then 1 else 0 end) VCTNNUM,sum(1) CTNNUM from t_op_ctn group by 编号) c on (c.编号=t.编号) where t.主提单号=@bm and c.CTNNUM=c.VCTNNUM ";
-                                cmdctn = new SqlCommand(sqlupdctn, dbcon);
-                                cmdctn.Parameters.AddWithValue("@bm", bm);
-                                cmdctn.ExecuteNonQuery();
-                                dbcon.Close();
-                            } 
-                            File.Copy(ediFile, Path.Combine(vgmTmpPath,ediFileinfo.Name));
-                            File.Delete(ediFile);
+                                log.Debug("业务编号： " + bm + " 箱号:" + ctn);
+                                using (SqlConnection dbcon = new SqlConnection(connStr))
+                                {
+                                    dbcon.Open();
+                                    string sqlupdctn = " update t_op_ctn set  VGM状态='接收成功' where 箱号=@ctn and 编号 in (select 编号 from t_op_seae where 主提单号=@bm)"; 
+                                    SqlCommand cmdctn = new SqlCommand(sqlupdctn, dbcon);
+                                    cmdctn.Parameters.AddWithValue("@ctn", ctn);
+                                    cmdctn.Parameters.AddWithValue("@bm", bm);
+                                    cmdctn.ExecuteNonQuery();
+                                    sqlupdctn = " update t_op_seae set  VGM状态='接收成功' from t_op_seae t left join (select 编号,sum(CASE WHEN VGM状态='接收成功' then 1 else 0 end) VCTNNUM,sum(1) CTNNUM from t_op_ctn group by 编号) c on (c.编号=t.编号) where t.主提单号=@bm and c.CTNNUM=c.VCTNNUM ";
+                                    cmdctn = new SqlCommand(sqlupdctn, dbcon);
+                                    cmdctn.Parameters.AddWithValue("@bm", bm);
+                                    cmdctn.ExecuteNonQuery();
+                                    dbcon.Close();
+                                } 
+                                File.Copy(ediFile, Path.Combine(vgmTmpPath,ediFileinfo.Name), true);
+                                File.Delete(ediFile);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            log.Error(ex.Message);
+                            log.Error(ex.StackTrace);
                         }
                     }
                 }

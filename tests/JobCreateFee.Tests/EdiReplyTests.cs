@@ -13,6 +13,13 @@ namespace JobCreateFee.Tests
             return path;
         }
 
+        /// <summary>A file of the same name already in the job's archive folder, as a resent reply finds it.</summary>
+        private static void Archived(string folder, string file)
+        {
+            Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder));
+            File.WriteAllText(JobTestHelper.InBaseDirectory(folder, Path.GetFileName(file)), "earlier copy");
+        }
+
         private static Dictionary<string, object> Settings(string db, string pathKey, string path) =>
             new Dictionary<string, object> { ["ConnectString"] = db, [pathKey] = path };
 
@@ -23,13 +30,14 @@ namespace JobCreateFee.Tests
             string bcPath = JobTestHelper.TempFolder();
             string known = Reply(bcPath, "UCM+BH20260001+REPLY0001:D:95B:UN+1'\n");
             string noUcm = Reply(bcPath, "");
+            Archived("BcTmp", known);
 
             await JobTestHelper.Run<JobBcEdiReply>(Settings(db, "BcPath", bcPath));
 
             Assert.Equal("已接收", JobTestHelper.Scalar(db, "select 订舱状态 from t_op_seae where 编号='SE0001'"));
             Assert.Equal(DBNull.Value, JobTestHelper.Scalar(db, "select 订舱状态 from t_op_seae where 编号='SE0002'"));
             Assert.False(File.Exists(known));
-            Assert.True(File.Exists(JobTestHelper.InBaseDirectory("BcTmp", Path.GetFileName(known))));
+            Assert.Contains("UCM+BH20260001", File.ReadAllText(JobTestHelper.InBaseDirectory("BcTmp", Path.GetFileName(known))));
             Assert.True(File.Exists(noUcm));
         }
 
@@ -40,11 +48,12 @@ namespace JobCreateFee.Tests
             string siPath = JobTestHelper.TempFolder();
             string file = Reply(siPath, "UCM+BH20260001+SI0001:D:95B:UN+1'\n");
             File.WriteAllText(file, File.ReadAllText(file).Replace("\n", "\r\n"));
+            Archived("SiTmp", file);
 
             await JobTestHelper.Run<JobSiEdiReply>(Settings(db, "SiPath", siPath));
 
             Assert.Equal("已接收", JobTestHelper.Scalar(db, "select 确认状态 from t_op_seae where 编号='SE0001'"));
-            Assert.True(File.Exists(JobTestHelper.InBaseDirectory("SiTmp", Path.GetFileName(file))));
+            Assert.Contains("UCM+BH20260001", File.ReadAllText(JobTestHelper.InBaseDirectory("SiTmp", Path.GetFileName(file))));
             Assert.Empty(Directory.GetFiles(siPath));
         }
 
@@ -72,17 +81,18 @@ namespace JobCreateFee.Tests
         [Fact]
         public async Task JobD7BcEdiReply_RecordsTheStatusOfTheOrderFoundByCustno()
         {
-            string db = JobTestHelper.Database("d7", "insert into op_seae (BSNO, CUSTNO, BSSTATUS, FEESTATUS) values ('BS0001', 'CUST0001', 1, 0), ('BS0002', 'CUST0002', 0, 0)");
+            string db = JobTestHelper.Database("d7", "insert into op_seae (BSNO, CUSTNO, BSSTATUS, FEESTATUS) values ('BS0001', 'CUST0001', NULL, NULL), ('BS0002', 'CUST0002', 0, 0)");
             string bcPath = JobTestHelper.TempFolder();
             string file = Reply(bcPath, "UCM+CUST0001+REPLY0001:D:95B:UN+1'\n");
             string unknown = Reply(bcPath, "UCM+CUST9999+REPLY0002:D:95B:UN+1'\n");
+            Archived("BcTmp", file);
 
             await JobTestHelper.Run<JobD7BcEdiReply>(Settings(db, "BcPath", bcPath));
 
             DataTable status = JobTestHelper.Query(db, "select BSNO, STATUS, ISCOMP, COMPOP from op_status");
             Assert.Single(status.Rows);
             Assert.Equal(new object[] { "BS0001", "订舱已接收", true, "ADMIN" }, status.Rows[0].ItemArray);
-            Assert.True(File.Exists(JobTestHelper.InBaseDirectory("BcTmp", Path.GetFileName(file))));
+            Assert.Contains("UCM+CUST0001", File.ReadAllText(JobTestHelper.InBaseDirectory("BcTmp", Path.GetFileName(file))));
             Assert.True(File.Exists(JobTestHelper.InBaseDirectory("BcTmp", Path.GetFileName(unknown))));
             Assert.Empty(Directory.GetFiles(bcPath));
         }
@@ -99,6 +109,7 @@ namespace JobCreateFee.Tests
             string[] names = { "vgm-" + Guid.NewGuid().ToString("N") + ".edi", "vgm-" + Guid.NewGuid().ToString("N") + ".edi" };
             File.WriteAllText(Path.Combine(ftpFolder, names[0]), "UNH+1+CUSRES:D:99B:UN'RFF+BM:MBLA0001'RFF+EQ:TGHU1000001'UNT+4+1'");
             File.WriteAllText(Path.Combine(ftpFolder, names[1]), "UNH+1+CUSRES:D:99B:UN'RFF+BM:MBLA0001'RFF+EQ:TGHU1000002'UNT+4+1'");
+            Archived("VgmTmp", names[0]);
 
             using (FtpServer ftp = new FtpServer(ftpRoot))
             {
@@ -117,7 +128,7 @@ namespace JobCreateFee.Tests
             DataTable seae = JobTestHelper.Query(db, "select VGM状态 from t_op_seae order by 编号");
             Assert.Equal(new object[] { "接收成功", DBNull.Value }, seae.Rows.Cast<DataRow>().Select(r => r[0]));
             Assert.Empty(Directory.GetFiles(ftpFolder));
-            Assert.All(names, n => Assert.True(File.Exists(JobTestHelper.InBaseDirectory("VgmTmp", n))));
+            Assert.All(names, n => Assert.Contains("RFF+BM:MBLA0001", File.ReadAllText(JobTestHelper.InBaseDirectory("VgmTmp", n))));
         }
 
         [Fact]

@@ -6,6 +6,8 @@
 // A procedure ("exec NAME @a, @b") is a row of the database's table stub_procedures(name, params,
 // body): body is one SELECT whose parameters, named in params (comma-separated), take the exec's
 // arguments in order.
+// Like SqlClient, a connection opened inside a TransactionScope, or given one by EnlistTransaction,
+// works in that transaction; closed and opened again in it, it keeps it until the scope ends.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -22,6 +24,8 @@ namespace System.Data.SqlClient
     {
         internal readonly SqliteConnection Inner;
         internal SqlTransaction CurrentTransaction;
+        private Transactions.Transaction enlisted;
+        private bool open;
 
         public SqlConnection(string connectionString)
         {
@@ -32,20 +36,38 @@ namespace System.Data.SqlClient
             Inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = file, Mode = SqliteOpenMode.ReadWriteCreate }.ToString());
         }
 
-        public ConnectionState State => Inner.State;
+        public ConnectionState State => open ? ConnectionState.Open : ConnectionState.Closed;
 
         public void Open()
         {
             if (State == ConnectionState.Open) throw new InvalidOperationException("The connection was not closed. The connection's current state is open.");
+            open = true;
+            if (enlisted != null) return;
             Inner.Open();
             Inner.CreateFunction("GETDATE", () => SqlTranslator.FormatDate(DateTime.Now), false);
             Inner.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant(), false);
+            if (Transactions.Transaction.Current != null) EnlistTransaction(Transactions.Transaction.Current);
         }
 
         public void Close()
         {
+            open = false;
+            if (enlisted != null) return;
             CurrentTransaction = null;
             Inner.Close();
+        }
+
+        public void EnlistTransaction(Transactions.Transaction transaction)
+        {
+            enlisted = transaction;
+            SqlTransaction local = BeginTransaction();
+            transaction.TransactionCompleted += (sender, e) =>
+            {
+                if (e.Transaction.TransactionInformation.Status == Transactions.TransactionStatus.Committed) local.Commit();
+                else local.Rollback();
+                enlisted = null;
+                if (!open) Close();
+            };
         }
 
         public SqlTransaction BeginTransaction()

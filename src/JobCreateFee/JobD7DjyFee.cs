@@ -8,6 +8,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
+using System.Transactions;
 
 namespace JobCreateFee
 {
@@ -61,162 +62,179 @@ namespace JobCreateFee
                             oCon.Open();
                             foreach (JsonFeeResponse res in Responselist2)
                             {
-                                D7OPSEAE opseae = GETBSNO(res.MBLNO, oCon);
-                                if (!string.IsNullOrEmpty(opseae.BSNO) && opseae.FEESTATUS==false)
+                                try
                                 {
-                                  //是否是删除费用表
-                                    if (!string.IsNullOrEmpty(res.CANCEL_NO))
+                                    // Each bill is written in one transaction: a bill that fails
+                                    // keeps none of its rows and is reported as failed, and the
+                                    // bills after it are still handled.
+                                    using TransactionScope scope = new TransactionScope();
+                                    oCon.EnlistTransaction(Transaction.Current);
+                                    D7OPSEAE opseae = GETBSNO(res.MBLNO, oCon);
+                                    if (!string.IsNullOrEmpty(opseae.BSNO) && opseae.FEESTATUS==false)
                                     {
-                                        //先判断该删除费用单号是否已经插入账单或账单审核 如果已申请，则过账单审核后删除费用操作
-                                        if (GETFEEISUSE(res.CANCEL_NO, oCon))
+                                      //是否是删除费用表
+                                        if (!string.IsNullOrEmpty(res.CANCEL_NO))
                                         {
-                                            feeback f = new feeback();
-                                            f.ReceiveId = res.ReceiveId;
-                                            f.Success = false;
-                                            f.Reason = "费用已结算或申请";
-                                            feebackli.Add(f);
+                                            //先判断该删除费用单号是否已经插入账单或账单审核 如果已申请，则过账单审核后删除费用操作
+                                            if (GETFEEISUSE(res.CANCEL_NO, oCon))
+                                            {
+                                                feeback f = new feeback();
+                                                f.ReceiveId = res.ReceiveId;
+                                                f.Success = false;
+                                                f.Reason = "费用已结算或申请";
+                                                feebackli.Add(f);
+                                            }
+                                            else
+                                            {
+                                                // The cancel number is spliced into the filter text,
+                                                // so single quotes are doubled here to keep it a
+                                                // literal; GetFeeList adds no escaping of its own.
+                                                List<jffee> jffeeli = GetFeeList(" DELIVERYNO='" + res.CANCEL_NO.Replace("'", "''") + "'", oCon);
+                                                // Charges are deleted one by one, inside the bill's
+                                                // transaction.
+                                                foreach (jffee xjf in jffeeli)
+                                                {
+                                                    sql = "DELETE FROM ch_fee where GID=@GID";
+                                                    SqlCommand oda = new SqlCommand(sql, oCon);
+                                                    oda.Parameters.AddWithValue("@GID", xjf.ch_id ?? "");
+                                                    oda.ExecuteNonQuery();
+                                                }
+                                                feeback f = new feeback();
+                                                f.ReceiveId = res.ReceiveId;
+                                                f.Success = true;
+                                                f.Reason = "";
+                                                feebackli.Add(f);
+                                            }
                                         }
                                         else
                                         {
-                                            // The cancel number is spliced into the filter text,
-                                            // so single quotes are doubled here to keep it a
-                                            // literal; GetFeeList adds no escaping of its own.
-                                            List<jffee> jffeeli = GetFeeList(" DELIVERYNO='" + res.CANCEL_NO.Replace("'", "''") + "'", oCon);
-                                            // Charges are deleted one by one with no transaction,
-                                            // so a failure partway leaves some charges of the bill
-                                            // deleted and others kept.
-                                            foreach (jffee xjf in jffeeli)
+                                            // Duplicate guard: if any charge already carries this BSNO
+                                            // and invoice number as DELIVERYNO, the bill is skipped
+                                            // and gets no feedback entry, so it is neither reported
+                                            // nor charged again.
+                                            if (!GETINVNOISUSE(opseae.BSNO, res.INVOICE_NO, oCon))
                                             {
-                                                sql = "DELETE FROM ch_fee where GID=@GID";
-                                                SqlCommand oda = new SqlCommand(sql, oCon);
-                                                oda.Parameters.AddWithValue("@GID", xjf.ch_id ?? "");
-                                                oda.ExecuteNonQuery();
+                                                List<DJYFEE> djyli = res.DATA;
+                                                foreach (DJYFEE dj in djyli)
+                                                {
+                                                    // Zero or negative amounts are not written; a blank
+                                                    // or non-numeric AMOUNT throws, so the bill is
+                                                    // rolled back and reported as failed.
+                                                    if (Convert.ToDecimal(dj.AMOUNT.Trim()) > 0)
+                                                    {
+                                                        string Price = dj.RATE;
+                                                        if (Price == "") Price = "0";
+                                                        string currency = dj.CURRENCY;
+                                                        // The database names the yuan RMB, so incoming CNY
+                                                        // is renamed before looking up fee names and rates.
+                                                        if (currency == "CNY") currency = "RMB";
+                                                        string feename = GETFEENAME(dj.FEECODE.Replace("'","").Replace(",", "").Replace(".", ""), oCon,currency);
+                                                        Decimal exrate = 1;
+                                                        string sumprice2 = dj.AMOUNT;
+                                                        string Quantity = dj.COUNT;
+                                                        if (currency != "RMB")
+                                                        {
+                                                            // A currency other than RMB or USD is stored as a
+                                                            // single USD line when AMOUNT_USD is given: for
+                                                            // example 3 x 100 EUR with AMOUNT_USD 330 becomes
+                                                            // quantity 1, unit price 330, amount 330 in USD.
+                                                            if (currency != "USD")
+                                                            {
+                                                                if (!string.IsNullOrEmpty(dj.AMOUNT_USD) && dj.AMOUNT_USD != "0")
+                                                                {
+                                                                    sumprice2 = dj.AMOUNT_USD;
+                                                                    currency = "USD";
+                                                                    Quantity = "1";
+                                                                    Price = sumprice2;
+                                                                }
+                                                            }
+                                                            // Reached for every non-RMB currency, including ones
+                                                            // kept in their own currency when no USD amount
+                                                            // came; GetUsdExrate only looks up a dated rate for
+                                                            // USD and falls back to DEFAULTRATE otherwise.
+                                                            exrate = GetUsdExrate(oCon, currency);
+                                                        }
+                                                        Price = Price.Replace(",", "");
+                                                        //INSERT INTO ch_fee
+                                                        sql = "INSERT INTO ch_fee(GID, BSNO, FEETYPE, FEENAME,CUSTOMERTYPE, CUSTOMERNAME, UNIT, UNITPRICE, QUANTITY, AMOUNT, CURRENCY,";
+                                                        sql += "EXCHANGERATE, REASON, REMARK, COMMISSIONRATE,ENTEROPERATOR, ENTERDATE,ISOPEN, ISADVANCEDPAY, SORT, FEESTATUS, FEEFRT,CARGO_GID,";
+                                                        sql += "TAXRATE,NOTAXAMOUNT,ACCTAXRATE,LINENUM,TAXUNITPRICE,MODIFIEDUSER,MODIFIEDTIME,WMSOUTBSNO,PREAMOUNT,ISINVOICE,INPUTMODE,LOCALCURR,MANAGER,ISACC,FEEDESCRIPTION,DELIVERYNO,SETTLEMENT,INVOICE,ORDERAMOUNT,ORDERINVOICE,ORDERSETTLEMENT,ORDERINVSETTLEMENT)";
+                                                        sql += "VALUES ";
+                                                        // The unit text is built into the SQL; GETUNIT
+                                                        // doubles single quotes so the value stays inside
+                                                        // its literal.
+                                                        sql += "(@GID,@BSNO,2,@FEENAME,'船公司','CMA','" + GETUNIT(dj.UNIT.Replace(",", ""), dj.CTNALL.Replace(",", "")) + "'";
+                                                        sql += ",@UNITPRICE,@QUANTITY,@AMOUNT,@CURRENCY,@EXCHANGERATE,'','',0";
+                                                        sql += ",@ENTEROPERATOR,GETDATE(),0,0,10,1,'',''";
+                                                        sql += ",0,@AMOUNT,0,0,@UNITPRICE,@ENTEROPERATOR,GETDATE(),'',0,0,'大简云单票账单','RMB','',0,@FEEDESCRIPTION";
+                                                        sql += ",@DELIVERYNO,0,0,0,0,0,0)";
+                                                        SqlCommand oda = new SqlCommand(sql, oCon);
+                                                        oda.Parameters.AddWithValue("@GID", Guid.NewGuid().ToString());
+                                                        oda.Parameters.AddWithValue("@BSNO", opseae.BSNO ?? "");
+                                                        oda.Parameters.AddWithValue("@FEENAME", feename.Replace(",", ""));
+                                                        // Amounts are passed as strings with thousands
+                                                        // separators stripped and left to SQL Server to
+                                                        // convert into the column types.
+                                                        oda.Parameters.AddWithValue("@UNITPRICE", Price);
+                                                        oda.Parameters.AddWithValue("@QUANTITY", Quantity.Replace(",", ""));
+                                                        oda.Parameters.AddWithValue("@AMOUNT", sumprice2.Replace(",", ""));
+                                                        oda.Parameters.AddWithValue("@CURRENCY", currency ?? "");
+                                                        oda.Parameters.AddWithValue("@EXCHANGERATE", exrate);
+                                                        oda.Parameters.AddWithValue("@ENTEROPERATOR", ENTEROPERATOR ?? "");
+                                                        oda.Parameters.AddWithValue("@FEEDESCRIPTION", dj.FEECODE.Replace(",", "").Replace(".", ""));
+                                                        // The invoice number goes into DELIVERYNO, which is
+                                                        // the key later used both by the duplicate guard and
+                                                        // by cancel-bill deletion.
+                                                        oda.Parameters.AddWithValue("@DELIVERYNO", res.INVOICE_NO ?? "");
+                                                        oda.ExecuteNonQuery();
+
+                                                    }
+                                                }
+                                                // Success is recorded before the usage fee is charged,
+                                                // so a failed deduction does not change what is
+                                                // reported back.
+                                                feeback f = new feeback();
+                                                f.ReceiveId = res.ReceiveId;
+                                                f.Success = true;
+                                                f.Reason = "";
+                                                feebackli.Add(f);
+                                                //插入费用名细之后再进行扣费处理
+                                                string _Guid = Guid.NewGuid().ToString();
+                                                // Deduction errors are logged and swallowed so one
+                                                // failed fee does not stop the remaining bills.
+                                                try
+                                                {
+                                                    //执行扣费
+                                                    DeductionFee(_Guid, res.MBLNO, KFCUSTCODE, KFCUSTKEY, KFUSERID, KFURL,"7");
+                                                }
+                                                catch(Exception ex)
+                                                {
+                                                    log.Debug("提单号：" + res.MBLNO + ",大简云扣费出现错误" + ex.Message);
+                                                }
+                                                
+                                            
                                             }
-                                            feeback f = new feeback();
-                                            f.ReceiveId = res.ReceiveId;
-                                            f.Success = true;
-                                            f.Reason = "";
-                                            feebackli.Add(f);
                                         }
                                     }
                                     else
                                     {
-                                        // Duplicate guard: if any charge already carries this BSNO
-                                        // and invoice number as DELIVERYNO, the bill is skipped
-                                        // and gets no feedback entry, so it is neither reported
-                                        // nor charged again.
-                                        if (!GETINVNOISUSE(opseae.BSNO, res.INVOICE_NO, oCon))
-                                        {
-                                            List<DJYFEE> djyli = res.DATA;
-                                            foreach (DJYFEE dj in djyli)
-                                            {
-                                                // Zero or negative amounts are not written; a blank
-                                                // or non-numeric AMOUNT throws and aborts the
-                                                // remaining bills, skipping the feedback post.
-                                                if (Convert.ToDecimal(dj.AMOUNT.Trim()) > 0)
-                                                {
-                                                    string Price = dj.RATE;
-                                                    if (Price == "") Price = "0";
-                                                    string currency = dj.CURRENCY;
-                                                    // The database names the yuan RMB, so incoming CNY
-                                                    // is renamed before looking up fee names and rates.
-                                                    if (currency == "CNY") currency = "RMB";
-                                                    string feename = GETFEENAME(dj.FEECODE.Replace("'","").Replace(",", "").Replace(".", ""), oCon,currency);
-                                                    Decimal exrate = 1;
-                                                    string sumprice2 = dj.AMOUNT;
-                                                    string Quantity = dj.COUNT;
-                                                    if (currency != "RMB")
-                                                    {
-                                                        // A currency other than RMB or USD is stored as a
-                                                        // single USD line when AMOUNT_USD is given: for
-                                                        // example 3 x 100 EUR with AMOUNT_USD 330 becomes
-                                                        // quantity 1, unit price 330, amount 330 in USD.
-                                                        if (currency != "USD")
-                                                        {
-                                                            if (!string.IsNullOrEmpty(dj.AMOUNT_USD) && dj.AMOUNT_USD != "0")
-                                                            {
-                                                                sumprice2 = dj.AMOUNT_USD;
-                                                                currency = "USD";
-                                                                Quantity = "1";
-                                                                Price = sumprice2;
-                                                            }
-                                                        }
-                                                        // Reached for every non-RMB currency, including ones
-                                                        // kept in their own currency when no USD amount
-                                                        // came; GetUsdExrate only looks up a dated rate for
-                                                        // USD and falls back to DEFAULTRATE otherwise.
-                                                        exrate = GetUsdExrate(oCon, currency);
-                                                    }
-                                                    Price = Price.Replace(",", "");
-                                                    //INSERT INTO ch_fee
-                                                    sql = "INSERT INTO ch_fee(GID, BSNO, FEETYPE, FEENAME,CUSTOMERTYPE, CUSTOMERNAME, UNIT, UNITPRICE, QUANTITY, AMOUNT, CURRENCY,";
-                                                    sql += "EXCHANGERATE, REASON, REMARK, COMMISSIONRATE,ENTEROPERATOR, ENTERDATE,ISOPEN, ISADVANCEDPAY, SORT, FEESTATUS, FEEFRT,CARGO_GID,";
-                                                    sql += "TAXRATE,NOTAXAMOUNT,ACCTAXRATE,LINENUM,TAXUNITPRICE,MODIFIEDUSER,MODIFIEDTIME,WMSOUTBSNO,PREAMOUNT,ISINVOICE,INPUTMODE,LOCALCURR,MANAGER,ISACC,FEEDESCRIPTION,DELIVERYNO,SETTLEMENT,INVOICE,ORDERAMOUNT,ORDERINVOICE,ORDERSETTLEMENT,ORDERINVSETTLEMENT)";
-                                                    sql += "VALUES ";
-                                                    // The unit text is built into the SQL; GETUNIT
-                                                    // doubles single quotes so the value stays inside
-                                                    // its literal.
-                                                    sql += "(@GID,@BSNO,2,@FEENAME,'船公司','CMA','" + GETUNIT(dj.UNIT.Replace(",", ""), dj.CTNALL.Replace(",", "")) + "'";
-                                                    sql += ",@UNITPRICE,@QUANTITY,@AMOUNT,@CURRENCY,@EXCHANGERATE,'','',0";
-                                                    sql += ",@ENTEROPERATOR,GETDATE(),0,0,10,1,'',''";
-                                                    sql += ",0,@AMOUNT,0,0,@UNITPRICE,@ENTEROPERATOR,GETDATE(),'',0,0,'大简云单票账单','RMB','',0,@FEEDESCRIPTION";
-                                                    sql += ",@DELIVERYNO,0,0,0,0,0,0)";
-                                                    SqlCommand oda = new SqlCommand(sql, oCon);
-                                                    oda.Parameters.AddWithValue("@GID", Guid.NewGuid().ToString());
-                                                    oda.Parameters.AddWithValue("@BSNO", opseae.BSNO ?? "");
-                                                    oda.Parameters.AddWithValue("@FEENAME", feename.Replace(",", ""));
-                                                    // Amounts are passed as strings with thousands
-                                                    // separators stripped and left to SQL Server to
-                                                    // convert into the column types.
-                                                    oda.Parameters.AddWithValue("@UNITPRICE", Price);
-                                                    oda.Parameters.AddWithValue("@QUANTITY", Quantity.Replace(",", ""));
-                                                    oda.Parameters.AddWithValue("@AMOUNT", sumprice2.Replace(",", ""));
-                                                    oda.Parameters.AddWithValue("@CURRENCY", currency ?? "");
-                                                    oda.Parameters.AddWithValue("@EXCHANGERATE", exrate);
-                                                    oda.Parameters.AddWithValue("@ENTEROPERATOR", ENTEROPERATOR ?? "");
-                                                    oda.Parameters.AddWithValue("@FEEDESCRIPTION", dj.FEECODE.Replace(",", "").Replace(".", ""));
-                                                    // The invoice number goes into DELIVERYNO, which is
-                                                    // the key later used both by the duplicate guard and
-                                                    // by cancel-bill deletion.
-                                                    oda.Parameters.AddWithValue("@DELIVERYNO", res.INVOICE_NO ?? "");
-                                                    oda.ExecuteNonQuery();
-
-                                                }
-                                            }
-                                            // Success is recorded before the usage fee is charged,
-                                            // so a failed deduction does not change what is
-                                            // reported back.
-                                            feeback f = new feeback();
-                                            f.ReceiveId = res.ReceiveId;
-                                            f.Success = true;
-                                            f.Reason = "";
-                                            feebackli.Add(f);
-                                            //插入费用名细之后再进行扣费处理
-                                            string _Guid = Guid.NewGuid().ToString();
-                                            // Deduction errors are logged and swallowed so one
-                                            // failed fee does not stop the remaining bills.
-                                            try
-                                            {
-                                                //执行扣费
-                                                DeductionFee(_Guid, res.MBLNO, KFCUSTCODE, KFCUSTKEY, KFUSERID, KFURL,"7");
-                                            }
-                                            catch(Exception ex)
-                                            {
-                                                log.Debug("提单号：" + res.MBLNO + ",大简云扣费出现错误" + ex.Message);
-                                            }
-                                                
-                                            
-                                        }
+                                        feeback f = new feeback();
+                                        f.ReceiveId = res.ReceiveId;
+                                        f.Success = false;
+                                        f.Reason = "费用状态已锁定 不允许插入费用！";                                       
+                                        feebackli.Add(f);
+                                        log.Debug(string.Format("提单号：{0},编号：{1},费用状态:{2} 未插入",res.MBLNO, opseae.BSNO,opseae.FEESTATUS));
                                     }
+                                    scope.Complete();
                                 }
-                                else
+                                catch (Exception ex)
                                 {
                                     feeback f = new feeback();
                                     f.ReceiveId = res.ReceiveId;
                                     f.Success = false;
-                                    f.Reason = "费用状态已锁定 不允许插入费用！";                                       
+                                    f.Reason = ex.Message;
                                     feebackli.Add(f);
-                                    log.Debug(string.Format("提单号：{0},编号：{1},费用状态:{2} 未插入",res.MBLNO, opseae.BSNO,opseae.FEESTATUS));
+                                    log.Debug("记录插入错误：" + ex.Message + sql);
                                 }
                                
                             }
@@ -266,11 +284,10 @@ namespace JobCreateFee
                 foreach (DataRow row in dt.Rows)
                 {
                     opseae.BSNO = row["BSNO"].ToString();
-                    // FEESTATUS and BSSTATUS are parsed from their text form, so a NULL column
-                    // gives "" and Convert.ToBoolean throws, failing the whole batch through the
-                    // outer catch.
-                    opseae.FEESTATUS = Convert.ToBoolean(row["FEESTATUS"].ToString());
-                    opseae.BSSTATUS = Convert.ToBoolean(row["BSSTATUS"].ToString());
+                    // FEESTATUS and BSSTATUS are parsed from their text form; a NULL column reads
+                    // as false.
+                    opseae.FEESTATUS = row["FEESTATUS"] != DBNull.Value && Convert.ToBoolean(row["FEESTATUS"].ToString());
+                    opseae.BSSTATUS = row["BSSTATUS"] != DBNull.Value && Convert.ToBoolean(row["BSSTATUS"].ToString());
                 }
             }
             return opseae;

@@ -8,6 +8,7 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Globalization;
 using System.Text;
+using System.Transactions;
 using System.Linq;
 using Quartz.Util;
 
@@ -46,9 +47,8 @@ namespace JobCreateFee
                     List<JsonFeeResponse> FEELIST = Fees;
                     List<feeback> fbklst = new List<feeback>();
                     string inssql = "";
-                    // Any exception in this block stops the loop and skips the result POST, so
-                    // results collected for earlier records are never sent; rows already inserted
-                    // or deleted stay, because no transaction wraps them.
+                    // A record that fails is rolled back and reported as failed below; any other
+                    // exception in this block, such as a failed connection, skips the result POST.
                     try
                     {
                         using (SqlConnection dbcon = new SqlConnection(ConnectString))
@@ -58,172 +58,190 @@ namespace JobCreateFee
 
                             foreach (JsonFeeResponse model in FEELIST)
                             {
-                                //检测提单号
-                                OPSEAE opseae = GETBSNO(model.MBLNO, dbcon);//业务信息
-                                // An empty BSNO means no shipment matched the master bill number.
-                                // Fees are blocked once fee status is submitted to finance or
-                                // closed, or once the business status is payables complete.
-                                if (!string.IsNullOrEmpty(opseae.BSNO) && opseae.FEESTATUS != "提交财务" && opseae.FEESTATUS != "费用封帐" && opseae.BSSTATUS != "应付完毕")
+                                try
                                 {
-                                    // If any carrier payable other than the container pickup fee
-                                    // has left entry status, the record is refused rather than
-                                    // mixed with submitted fees.
-                                    if (!GETCARRIERFEEUSD(opseae.BSNO, dbcon))
+                                    // Each bill is written in one transaction: a bill that fails
+                                    // keeps none of its rows and is reported as failed, and the
+                                    // bills after it are still handled.
+                                    using TransactionScope scope = new TransactionScope();
+                                    dbcon.EnlistTransaction(Transaction.Current);
+                                    //检测提单号
+                                    OPSEAE opseae = GETBSNO(model.MBLNO, dbcon);//业务信息
+                                    // An empty BSNO means no shipment matched the master bill number.
+                                    // Fees are blocked once fee status is submitted to finance or
+                                    // closed, or once the business status is payables complete.
+                                    if (!string.IsNullOrEmpty(opseae.BSNO) && opseae.FEESTATUS != "提交财务" && opseae.FEESTATUS != "费用封帐" && opseae.BSSTATUS != "应付完毕")
                                     {
-                                        #region MyRegion
-                                        // A non-empty CANCEL_NO makes the record a cancellation of
-                                        // an earlier invoice; its DATA lines are ignored.
-                                        if (!string.IsNullOrEmpty(model.CANCEL_NO))
+                                        // If any carrier payable other than the container pickup fee
+                                        // has left entry status, the record is refused rather than
+                                        // mixed with submitted fees.
+                                        if (!GETCARRIERFEEUSD(opseae.BSNO, dbcon))
                                         {
-                                            // A cancellation is refused while any of that
-                                            // invoice's rows carry settled, invoiced, offset or
-                                            // applied amounts, so rows in use are never deleted.
-                                            if (GETFEEISUSE(model.CANCEL_NO, dbcon))//是否被使用
+                                            #region MyRegion
+                                            // A non-empty CANCEL_NO makes the record a cancellation of
+                                            // an earlier invoice; its DATA lines are ignored.
+                                            if (!string.IsNullOrEmpty(model.CANCEL_NO))
                                             {
-                                                feeback fbk = new feeback();
-                                                fbk.ReceiveId = model.ReceiveId;
-                                                fbk.Success = false;
-                                                fbk.Reason = "费用已结算或申请";
-                                                fbklst.Add(fbk);
+                                                // A cancellation is refused while any of that
+                                                // invoice's rows carry settled, invoiced, offset or
+                                                // applied amounts, so rows in use are never deleted.
+                                                if (GETFEEISUSE(model.CANCEL_NO, dbcon))//是否被使用
+                                                {
+                                                    feeback fbk = new feeback();
+                                                    fbk.ReceiveId = model.ReceiveId;
+                                                    fbk.Success = false;
+                                                    fbk.Reason = "费用已结算或申请";
+                                                    fbklst.Add(fbk);
+                                                }
+                                                else
+                                                {
+                                                    // Deletes every row this job inserted under the
+                                                    // cancelled invoice number, on any shipment. No rows
+                                                    // found still reports success.
+                                                    List<jffee> fes = GetFeeList(" MSK发票号码='" + model.CANCEL_NO.Replace("'", "''") + "' and DE_ID='大简云帐单'", dbcon);
+
+                                                    foreach (jffee item in fes)
+                                                    {
+                                                        inssql = "DELETE FROM t_ch_fee where CH_ID=" + item.ch_id;
+                                                        SqlCommand command1 = new SqlCommand(inssql, dbcon);
+                                                        command1.ExecuteNonQuery();
+                                                    }
+
+                                                    feeback fbk = new feeback();
+                                                    fbk.ReceiveId = model.ReceiveId;
+                                                    fbk.Success = true;
+                                                    fbk.Reason = "";
+                                                    fbklst.Add(fbk);
+                                                }
                                             }
                                             else
                                             {
-                                                // Deletes every row this job inserted under the
-                                                // cancelled invoice number, on any shipment. No rows
-                                                // found still reports success.
-                                                List<jffee> fes = GetFeeList(" MSK发票号码='" + model.CANCEL_NO.Replace("'", "''") + "' and DE_ID='大简云帐单'", dbcon);
-
-                                                foreach (jffee item in fes)
+                                                // An invoice already stored on this shipment is
+                                                // skipped without a result, so repeated fetches do not
+                                                // insert duplicates and the service gets no feedback
+                                                // for it.
+                                                if (!GETINVNOISUSE(opseae.BSNO, model.INVOICE_NO, dbcon))
                                                 {
-                                                    inssql = "DELETE FROM t_ch_fee where CH_ID=" + item.ch_id;
-                                                    SqlCommand command1 = new SqlCommand(inssql, dbcon);
-                                                    command1.ExecuteNonQuery();
-                                                }
+                                                    List<DJYFEE> FEEDATALIST = model.DATA;
 
-                                                feeback fbk = new feeback();
-                                                fbk.ReceiveId = model.ReceiveId;
-                                                fbk.Success = true;
-                                                fbk.Reason = "";
-                                                fbklst.Add(fbk);
+                                                    foreach (DJYFEE fee in FEEDATALIST)
+                                                    {
+                                                        // Zero or negative amounts are not inserted. A blank
+                                                        // or non-numeric AMOUNT throws here, so the record
+                                                        // is rolled back and reported as failed.
+                                                        if (Convert.ToDecimal(fee.AMOUNT.Trim()) > 0)
+                                                        {
+                                                            //插入费用
+                                                            string srate = fee.RATE;
+                                                            // An empty rate becomes 0 so the price parses; a
+                                                            // null rate throws at the Replace further down.
+                                                            if (srate == "") srate = "0";
+                                                            string CURRENCY = fee.CURRENCY;
+                                                            if (CURRENCY == "CNY") CURRENCY = "RMB";
+                                                            string feename = GETFEENAME(fee.FEECODE.Replace(",", "").Replace(".", "").Replace("'", ""), dbcon, CURRENCY);
+                                                            decimal exrate = 1;
+                                                            string amt = fee.AMOUNT;
+                                                            string cnt = fee.COUNT;
+                                                            // A currency other than RMB or USD is rewritten to
+                                                            // USD when AMOUNT_USD is set and not "0". The line
+                                                            // then becomes count 1 at unit price equal to the
+                                                            // USD amount, e.g. AMOUNT_USD 250 gives price 250,
+                                                            // count 1, amount 250.
+                                                            if (CURRENCY != "RMB")
+                                                            {
+                                                                if (CURRENCY != "USD")
+                                                                {
+                                                                    if (!string.IsNullOrEmpty(fee.AMOUNT_USD) && fee.AMOUNT_USD != "0")
+                                                                    {
+                                                                        amt = fee.AMOUNT_USD;
+                                                                        CURRENCY = "USD";
+                                                                        cnt = "1";
+                                                                        srate = amt;
+                                                                    }
+                                                                }
+                                                                // Reached for USD and for foreign currencies that
+                                                                // stay as they are; RMB keeps exchange rate 1.
+                                                                exrate = GetUsdExrate(dbcon, CURRENCY);
+                                                            }
+
+                                                            // Thousands separators are stripped before the
+                                                            // invariant-culture parse, e.g. "1,250.00" becomes
+                                                            // 1250.00.
+                                                            srate = srate.Replace(",", "");
+
+                                                            #region MyRegion
+                                                            inssql = "INSERT INTO [t_ch_fee] ([类型],[费用状态],[编号],[费用名称],[结算单位],[客户名称],[标准]";
+                                                            inssql += ",[单价],[数量],[金额],[币别],[汇率],[备注],[结算金额],[开票金额]";
+                                                            inssql += ",[录入人],[录入日期],[是否对帐],[顺序],[冲抵金额]";
+                                                            inssql += ",[机密],[是否垫付],[申请金额],[不开发票],[费用英文名称]";
+                                                            inssql += ",[申请开票],[提交],[不含税价],[税率],[税额],MSK发票号码,DE_ID) VALUES ";
+                                                            // The fee name and unit are built into the SQL text,
+                                                            // so single quotes are doubled; GETUNIT already
+                                                            // doubles quotes in the unit.
+                                                            inssql += "('付','录入状态',@BSNO,'" + feename.Replace(",", "").Replace("'", "''") + "','船公司','CMA','" + GETUNIT(fee.UNIT.Replace(",", ""), fee.CTNALL.Replace(",", "")) + "'";
+                                                            inssql += ",@PRICE,@COUNT,@AMOUNT,@CURRENCY,@EXRATE,'',0,0";
+                                                            inssql += ",'SA',GETDATE(),0,10,0";
+                                                            inssql += ",0,0,0,0,@FEECODE";
+                                                            // The invoice number and the marker '大简云帐单' are what
+                                                            // the cancellation path and GETFEEISUSE use later to
+                                                            // find these rows, so both must stay as written.
+                                                            inssql += ",0,0,@PRICE,0,0,@INVNO,'大简云帐单')";
+                                                            #endregion
+                                                            SqlCommand command = new SqlCommand(inssql, dbcon);
+                                                            command.Parameters.AddWithValue("@BSNO", opseae.BSNO);
+                                                            command.Parameters.AddWithValue("@PRICE", Convert.ToDecimal(srate, CultureInfo.InvariantCulture));
+                                                            command.Parameters.AddWithValue("@COUNT", Convert.ToDecimal(cnt.Replace(",", ""), CultureInfo.InvariantCulture));
+                                                            command.Parameters.AddWithValue("@AMOUNT", Convert.ToDecimal(amt.Replace(",", ""), CultureInfo.InvariantCulture));
+                                                            command.Parameters.AddWithValue("@CURRENCY", CURRENCY ?? "");
+                                                            command.Parameters.AddWithValue("@EXRATE", exrate);
+                                                            command.Parameters.AddWithValue("@FEECODE", fee.FEECODE.Replace(",", "").Replace(".", ""));
+                                                            command.Parameters.AddWithValue("@INVNO", model.INVOICE_NO ?? "");
+                                                            command.ExecuteNonQuery();
+                                                        }
+                                                    }
+
+                                                    feeback fbk = new feeback();
+                                                    fbk.ReceiveId = model.ReceiveId;
+                                                    fbk.Success = true;
+                                                    fbk.Reason = "";
+                                                    fbklst.Add(fbk);
+                                                }
                                             }
+                                            #endregion
                                         }
                                         else
                                         {
-                                            // An invoice already stored on this shipment is
-                                            // skipped without a result, so repeated fetches do not
-                                            // insert duplicates and the service gets no feedback
-                                            // for it.
-                                            if (!GETINVNOISUSE(opseae.BSNO, model.INVOICE_NO, dbcon))
-                                            {
-                                                List<DJYFEE> FEEDATALIST = model.DATA;
-
-                                                foreach (DJYFEE fee in FEEDATALIST)
-                                                {
-                                                    // Zero or negative amounts are not inserted. A blank
-                                                    // or non-numeric AMOUNT throws here and ends the
-                                                    // whole run.
-                                                    if (Convert.ToDecimal(fee.AMOUNT.Trim()) > 0)
-                                                    {
-                                                        //插入费用
-                                                        string srate = fee.RATE;
-                                                        // An empty rate becomes 0 so the price parses; a
-                                                        // null rate throws at the Replace further down.
-                                                        if (srate == "") srate = "0";
-                                                        string CURRENCY = fee.CURRENCY;
-                                                        if (CURRENCY == "CNY") CURRENCY = "RMB";
-                                                        string feename = GETFEENAME(fee.FEECODE.Replace(",", "").Replace(".", "").Replace("'", ""), dbcon, CURRENCY);
-                                                        decimal exrate = 1;
-                                                        string amt = fee.AMOUNT;
-                                                        string cnt = fee.COUNT;
-                                                        // A currency other than RMB or USD is rewritten to
-                                                        // USD when AMOUNT_USD is set and not "0". The line
-                                                        // then becomes count 1 at unit price equal to the
-                                                        // USD amount, e.g. AMOUNT_USD 250 gives price 250,
-                                                        // count 1, amount 250.
-                                                        if (CURRENCY != "RMB")
-                                                        {
-                                                            if (CURRENCY != "USD")
-                                                            {
-                                                                if (!string.IsNullOrEmpty(fee.AMOUNT_USD) && fee.AMOUNT_USD != "0")
-                                                                {
-                                                                    amt = fee.AMOUNT_USD;
-                                                                    CURRENCY = "USD";
-                                                                    cnt = "1";
-                                                                    srate = amt;
-                                                                }
-                                                            }
-                                                            // Reached for USD and for foreign currencies that
-                                                            // stay as they are; RMB keeps exchange rate 1.
-                                                            exrate = GetUsdExrate(dbcon, CURRENCY);
-                                                        }
-
-                                                        // Thousands separators are stripped before the
-                                                        // invariant-culture parse, e.g. "1,250.00" becomes
-                                                        // 1250.00.
-                                                        srate = srate.Replace(",", "");
-
-                                                        #region MyRegion
-                                                        inssql = "INSERT INTO [t_ch_fee] ([类型],[费用状态],[编号],[费用名称],[结算单位],[客户名称],[标准]";
-                                                        inssql += ",[单价],[数量],[金额],[币别],[汇率],[备注],[结算金额],[开票金额]";
-                                                        inssql += ",[录入人],[录入日期],[是否对帐],[顺序],[冲抵金额]";
-                                                        inssql += ",[机密],[是否垫付],[申请金额],[不开发票],[费用英文名称]";
-                                                        inssql += ",[申请开票],[提交],[不含税价],[税率],[税额],MSK发票号码,DE_ID) VALUES ";
-                                                        // The fee name and unit are built into the SQL text,
-                                                        // so single quotes are doubled; GETUNIT already
-                                                        // doubles quotes in the unit.
-                                                        inssql += "('付','录入状态',@BSNO,'" + feename.Replace(",", "").Replace("'", "''") + "','船公司','CMA','" + GETUNIT(fee.UNIT.Replace(",", ""), fee.CTNALL.Replace(",", "")) + "'";
-                                                        inssql += ",@PRICE,@COUNT,@AMOUNT,@CURRENCY,@EXRATE,'',0,0";
-                                                        inssql += ",'SA',GETDATE(),0,10,0";
-                                                        inssql += ",0,0,0,0,@FEECODE";
-                                                        // The invoice number and the marker '大简云帐单' are what
-                                                        // the cancellation path and GETFEEISUSE use later to
-                                                        // find these rows, so both must stay as written.
-                                                        inssql += ",0,0,@PRICE,0,0,@INVNO,'大简云帐单')";
-                                                        #endregion
-                                                        SqlCommand command = new SqlCommand(inssql, dbcon);
-                                                        command.Parameters.AddWithValue("@BSNO", opseae.BSNO);
-                                                        command.Parameters.AddWithValue("@PRICE", Convert.ToDecimal(srate, CultureInfo.InvariantCulture));
-                                                        command.Parameters.AddWithValue("@COUNT", Convert.ToDecimal(cnt.Replace(",", ""), CultureInfo.InvariantCulture));
-                                                        command.Parameters.AddWithValue("@AMOUNT", Convert.ToDecimal(amt.Replace(",", ""), CultureInfo.InvariantCulture));
-                                                        command.Parameters.AddWithValue("@CURRENCY", CURRENCY ?? "");
-                                                        command.Parameters.AddWithValue("@EXRATE", exrate);
-                                                        command.Parameters.AddWithValue("@FEECODE", fee.FEECODE.Replace(",", "").Replace(".", ""));
-                                                        command.Parameters.AddWithValue("@INVNO", model.INVOICE_NO ?? "");
-                                                        command.ExecuteNonQuery();
-                                                    }
-                                                }
-
-                                                feeback fbk = new feeback();
-                                                fbk.ReceiveId = model.ReceiveId;
-                                                fbk.Success = true;
-                                                fbk.Reason = "";
-                                                fbklst.Add(fbk);
-                                            }
+                                            feeback fbk = new feeback();
+                                            fbk.ReceiveId = model.ReceiveId;
+                                            fbk.Success = false;
+                                            fbk.Reason = "船公司费用已提交";
+                                            fbklst.Add(fbk);
                                         }
-                                        #endregion
+
                                     }
                                     else
                                     {
+                                        // Reason names the business status when that was the block;
+                                        // otherwise the fee status, which is empty when no shipment
+                                        // matched.
                                         feeback fbk = new feeback();
                                         fbk.ReceiveId = model.ReceiveId;
                                         fbk.Success = false;
-                                        fbk.Reason = "船公司费用已提交";
+                                        if (opseae.BSSTATUS == "应付完毕") fbk.Reason = "业务状态为:" + opseae.BSSTATUS + " 不允许插入费用！";
+                                        else fbk.Reason = "费用状态为:" + opseae.FEESTATUS + " 不允许插入费用！";
                                         fbklst.Add(fbk);
+                                        log.Debug("提单号：" + model.MBLNO + ",编号：" + opseae.BSNO + ",费用状态:" + opseae.FEESTATUS + " 未插入");
                                     }
-
+                                    scope.Complete();
                                 }
-                                else
+                                catch (Exception ex)
                                 {
-                                    // Reason names the business status when that was the block;
-                                    // otherwise the fee status, which is empty when no shipment
-                                    // matched.
                                     feeback fbk = new feeback();
                                     fbk.ReceiveId = model.ReceiveId;
                                     fbk.Success = false;
-                                    if (opseae.BSSTATUS == "应付完毕") fbk.Reason = "业务状态为:" + opseae.BSSTATUS + " 不允许插入费用！";
-                                    else fbk.Reason = "费用状态为:" + opseae.FEESTATUS + " 不允许插入费用！";
+                                    fbk.Reason = ex.Message;
                                     fbklst.Add(fbk);
-                                    log.Debug("提单号：" + model.MBLNO + ",编号：" + opseae.BSNO + ",费用状态:" + opseae.FEESTATUS + " 未插入");
+                                    log.Debug("记录插入错误：" + ex.Message + inssql);
                                 }
 
                             }

@@ -100,7 +100,7 @@ namespace JobCreateFee
             request.Headers.Add("Accept-Encoding", "gzip, deflate");
 
             // A null dictionary throws here. Pairs are joined as key=value with "&" in enumeration
-            // order, sent as given.
+            // order, each key and value URL-encoded.
             if (dic.Count > 0)
             {
                 string str_pm = string.Empty;
@@ -110,7 +110,7 @@ namespace JobCreateFee
                     {
                         str_pm += "&";
                     }
-                    str_pm += item.Key + "=" + item.Value;
+                    str_pm += WebUtility.UrlEncode(item.Key) + "=" + WebUtility.UrlEncode(item.Value);
                 }
 
                 byte[] b = System.Text.Encoding.UTF8.GetBytes(str_pm);

@@ -19,6 +19,12 @@ namespace JobCreateFee.Tests
             return (new StubServices(port, data), "http://127.0.0.1:" + port);
         }
 
+        /// <summary>A bill whose second line has a blank amount.</summary>
+        private static string FailingBill(string receiveId, string mblno) =>
+            "{ ReceiveId: '" + receiveId + "', MBLNO: '" + mblno + "', INVOICE_NO: 'INV" + receiveId + "', DATA: [" +
+            " { FEECODE: 'THC', AMOUNT: '10', CURRENCY: 'USD', COUNT: '1', UNIT: 'FIX', RATE: '10', CTNALL: '' }," +
+            " { FEECODE: 'DOC', AMOUNT: '', CURRENCY: 'USD', COUNT: '1', UNIT: 'FIX', RATE: '', CTNALL: '' } ] },";
+
         private static Dictionary<string, object> FeeSettings(string db, string url, string company) => new Dictionary<string, object>
         {
             ["ConnectString"] = db,
@@ -31,6 +37,9 @@ namespace JobCreateFee.Tests
         private static string Results(StubServices services) =>
             string.Join(";", services.Recorded("bill-results.jsonl").SelectMany(post => post).Select(r => r["ReceiveId"] + ":" + r["Success"] + ":" + r["Reason"]));
 
+        /// <summary>The reason a bill with a blank amount is refused with.</summary>
+        private static readonly string FormatMessage = Record.Exception(() => Convert.ToDecimal("")).Message;
+
         private const string CargoCodes =
             "insert into t_code_fee_mskedi (费用英文名称, 费用名称) values ('THC', '码头操作费');" +
             "insert into t_code_usdexrate (汇率, 开始日期, 结束日期) values (7.1, '2000-01-01', '2099-12-31');" +
@@ -40,18 +49,19 @@ namespace JobCreateFee.Tests
         public async Task JobDjyFee_StoresBillsDeletesCancelledInvoicesAndReportsEach()
         {
             string db = JobTestHelper.Database("cargo", CargoCodes +
-                "insert into t_op_seae (编号, 主提单号) values ('SE0001', 'MBL0001'), ('SE0002', 'MBL0002');" +
+                "insert into t_op_seae (编号, 主提单号) values ('SE0001', 'MBL0001'), ('SE0002', 'MBL0002'), ('SE0003', 'MBL0003');" +
                 "insert into t_ch_fee (类型, 费用状态, 编号, 费用名称, 结算单位, 金额, MSK发票号码, DE_ID) values ('付', '录入状态', 'SE0002', 'OLD', '船公司', 50, 'INV0000', '大简云帐单'), ('付', '录入状态', 'SE0002', 'KEEP', '船公司', 60, 'INV9999', '大简云帐单')");
-            (StubServices services, string url) = Services("C001", @"[
+            (StubServices services, string url) = Services("M&S", @"[
                 { ReceiveId: 'R1', MBLNO: 'MBL0001', INVOICE_NO: 'INV0001', DATA: [
                     { FEECODE: 'THC', AMOUNT: '1,250.00', CURRENCY: 'CNY', COUNT: '1', UNIT: 'FIX', RATE: '1,250.00', CTNALL: '40HC' },
                     { FEECODE: 'B.A.F', AMOUNT: '300', AMOUNT_USD: '330', CURRENCY: 'EUR', COUNT: '3', UNIT: 'UNI', RATE: '100', CTNALL: '40HC' },
                     { FEECODE: 'DOC', AMOUNT: '50', AMOUNT_USD: '0', CURRENCY: 'EUR', COUNT: '1', UNIT: 'BL', RATE: '50', CTNALL: '' },
-                    { FEECODE: 'FREE', AMOUNT: '0', CURRENCY: 'CNY', COUNT: '1', UNIT: 'FIX', RATE: '0', CTNALL: '' } ] },
+                    { FEECODE: 'FREE', AMOUNT: '0', CURRENCY: 'CNY', COUNT: '1', UNIT: 'FIX', RATE: '0', CTNALL: '' } ] }," +
+                FailingBill("R3", "MBL0003") + @"
                 { ReceiveId: 'R2', MBLNO: 'MBL0002', CANCEL_NO: 'INV0000', DATA: [] } ]");
             using (services)
             {
-                await JobTestHelper.Run<JobDjyFee>(FeeSettings(db, url, "C001"));
+                await JobTestHelper.Run<JobDjyFee>(FeeSettings(db, url, "M&S"));
 
                 DataTable fees = JobTestHelper.Query(db, "select 编号, 费用名称, 标准, 单价, 数量, 金额, 币别, 汇率, 费用英文名称, MSK发票号码 from t_ch_fee order by CH_ID");
                 Assert.Equal(4, fees.Rows.Count);
@@ -59,7 +69,7 @@ namespace JobCreateFee.Tests
                 Assert.Equal(new object[] { "SE0001", "码头操作费", "单票", 1250m, 1m, 1250m, "RMB", 1m, "THC", "INV0001" }, fees.Rows[1].ItemArray);
                 Assert.Equal(new object[] { "SE0001", "BAF", "40HC", 330m, 1m, 330m, "USD", 7.1m, "BAF", "INV0001" }, fees.Rows[2].ItemArray);
                 Assert.Equal(new object[] { "SE0001", "DOC", "BL", 50m, 1m, 50m, "EUR", 7.8m, "DOC", "INV0001" }, fees.Rows[3].ItemArray);
-                Assert.Equal("R1:True:;R2:True:", Results(services));
+                Assert.Equal("R1:True:;R3:False:" + FormatMessage + ";R2:True:", Results(services));
             }
         }
 
@@ -105,13 +115,14 @@ namespace JobCreateFee.Tests
             MemoryAppender log = new MemoryAppender();
             BasicConfigurator.Configure(log4net.LogManager.GetRepository(typeof(JobD7DjyFee).Assembly), log);
             string db = JobTestHelper.Database("d7",
-                "insert into op_seae (BSNO, MBLNO, BSSTATUS, FEESTATUS) values ('BS0001', 'MBL0001', 0, 0), ('BS0002', 'MBL0002', 0, 1);" +
+                "insert into op_seae (BSNO, MBLNO, BSSTATUS, FEESTATUS) values ('BS0001', 'MBL0001', 0, 0), ('BS0002', 'MBL0002', 0, 1), ('BS0004', 'MBL0004', 0, 0);" +
                 "insert into code_fee_edi (FEEENAME, FEENAME) values ('THC', '码头操作费');" +
                 "insert into code_currency (GID, CODENAME, DEFAULTRATE) values ('C1', 'USD', 7.0);" +
                 "insert into currency_exchange (GID, CURRENCYID, VALUE, STARTTIME, ENDTIME) values ('E1', 'C1', 7.1, '2000-01-01', '2099-12-31')");
             (StubServices services, string url) = Services("C001", @"[
                 { ReceiveId: 'R1', MBLNO: 'MBL0001', INVOICE_NO: 'INV0001', DATA: [
                     { FEECODE: 'THC', AMOUNT: '1,000', CURRENCY: 'USD', COUNT: '2', UNIT: 'UNI', RATE: '500', CTNALL: '40HC' } ] },
+                " + FailingBill("R4", "MBL0004") + @"
                 { ReceiveId: 'R2', MBLNO: 'MBL0002', INVOICE_NO: 'INV0002', DATA: [
                     { FEECODE: 'THC', AMOUNT: '10', CURRENCY: 'USD', COUNT: '1', UNIT: 'FIX', RATE: '10', CTNALL: '' } ] },
                 { ReceiveId: 'R3', MBLNO: 'MBL9999', INVOICE_NO: 'INV0003', DATA: [
@@ -129,7 +140,7 @@ namespace JobCreateFee.Tests
                 DataTable fees = JobTestHelper.Query(db, "select BSNO, FEENAME, UNIT, UNITPRICE, QUANTITY, AMOUNT, CURRENCY, EXCHANGERATE, ENTEROPERATOR, DELIVERYNO from ch_fee");
                 Assert.Single(fees.Rows);
                 Assert.Equal(new object[] { "BS0001", "码头操作费", "40HC", 500m, 2m, 1000m, "USD", 7.1m, "DJY", "INV0001" }, fees.Rows[0].ItemArray);
-                Assert.Equal("R1:True:;R2:False:费用状态已锁定 不允许插入费用！;R3:False:费用状态已锁定 不允许插入费用！", Results(services));
+                Assert.Equal("R1:True:;R4:False:" + FormatMessage + ";R2:False:费用状态已锁定 不允许插入费用！;R3:False:费用状态已锁定 不允许插入费用！", Results(services));
 
                 JObject charge = (JObject)services.Recorded("charges.jsonl").Single();
                 string signed = string.Concat((string)charge["reqId"], "CUST01", "expend", "7", "0", (string)charge["data"]["bsno"], "MBL0001", (string)charge["timestamp"], "KEY01");

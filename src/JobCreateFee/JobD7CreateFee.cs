@@ -11,6 +11,7 @@ using System.Data.SqlClient;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Transactions;
 
 namespace JobCreateFee
 {
@@ -41,9 +42,8 @@ namespace JobCreateFee
                 strSql.Append("select * from code_fee_template_auto where BGNDATE<=GETDATE() AND (ENDDATE>=GETDATE() or isnull(ENDDATE,'')='') " + projectquerySql + " order by ISDEF,CLASS desc ");
                 SqlCommand cmd = new SqlCommand();
                 cmd.CommandText = strSql.ToString();
-                // CommandTimeout is in seconds, so this query may run for a very long time before
-                // it is abandoned.
-                cmd.CommandTimeout = 120000;
+                // CommandTimeout is in seconds: the query is abandoned after two minutes.
+                cmd.CommandTimeout = 120;
                 cmd.Connection = dbcon;
                 SqlDataAdapter adapter = new SqlDataAdapter(cmd);
                 DataTable dt = new DataTable();
@@ -66,7 +66,7 @@ namespace JobCreateFee
                             string sfeeTemplateAuto = CreateSql(temp.FA_ID, dbcon);
                             StringBuilder strCustSql = new StringBuilder();
                             strCustSql.Clear();
-                            strCustSql.Append("select B.BSNO,B.MBLNO,B.CUSTOMERNAME,B.CARRIER,B.FORWARDER,B.CUSTOMSER,B.SHIPAGENCY,B.YARD,B.AGENTID ");
+                            strCustSql.Append("select B.BSNO,B.MBLNO,B.CUSTOMERNAME,B.CARRIER,B.FORWARDER,B.CUSTOMSER,B.SHIPAGENCY,B.YARD,B.TRUCKER,B.AGENTID ");
                             strCustSql.Append(" from v_op_bs B where ISNULL(FEESTATUS,0)=0   ");
                             // A template with a fee group is marked per group and fee type, so any
                             // template in the same group blocks the order. A template without a
@@ -85,7 +85,7 @@ namespace JobCreateFee
 
                             SqlCommand strSeaeCmd = new SqlCommand();
                             strSeaeCmd.CommandText = strCustSql.ToString();
-                            strSeaeCmd.CommandTimeout = 120000;
+                            strSeaeCmd.CommandTimeout = 120;
                             strSeaeCmd.Connection = dbcon;
                             // All three parameters are always added, even though only one branch
                             // of the NOT EXISTS uses them. Unused parameters are ignored by SQL
@@ -136,8 +136,7 @@ namespace JobCreateFee
         /// <returns></returns>
         public static List<MsOpSeae> CreateOpSeaList(DataTable table)
         {
-            // An empty table gives an empty list, never null. TRUCKER is not read here, so
-            // GetClient returns whatever the model holds for it.
+            // An empty table gives an empty list, never null.
             List<MsOpSeae> list = new List<MsOpSeae>();
             if (table.Rows.Count > 0)
             {
@@ -152,6 +151,7 @@ namespace JobCreateFee
                     model.CUSTOMSER = dr["CUSTOMSER"].ToString();
                     model.SHIPAGENCY = dr["SHIPAGENCY"].ToString();
                     model.YARD = dr["YARD"].ToString();
+                    model.TRUCKER = dr["TRUCKER"].ToString();
                     model.AGENTID = dr["AGENTID"].ToString();
                     list.Add(model);
                 }
@@ -218,6 +218,9 @@ namespace JobCreateFee
 
                     try
                     {
+                        // The order's fees and its marker are written in one transaction, so an
+                        // order that fails keeps no fees and is tried again on the next run.
+                        using TransactionScope scope = new TransactionScope();
                         foreach (CodeFeeTemplateDetailAuto FeeTempDetail in MsChFeeList)
                         {
                             // If the order has no unit with this name, FeeUnit is null and the
@@ -227,6 +230,7 @@ namespace JobCreateFee
                             if ((FeeTempDetail.ISCTN && FeeUnit != null) || FeeTempDetail.ISCTN == false)
                             {
                                 decimal TaxUnitPrice;//含税单价
+                                decimal UnitPrice = FeeTempDetail.UNITPRICE;//单价
                                 decimal quantity = 1;//数量
                                 if (FeeUnit != null)
                                 {
@@ -270,24 +274,21 @@ namespace JobCreateFee
                                         // earlier price stays.
                                         if (dt.Compute(formulastr, "false") != System.DBNull.Value)
                                         {
-                                            // The formula result overwrites UNITPRICE on the
-                                            // shared template object. Later orders in this run
-                                            // then start from the computed price instead of the
-                                            // stored one.
-                                            FeeTempDetail.UNITPRICE = Convert.ToDecimal(dt.Compute(formulastr, "false").ToString());
+                                            // The formula result is this order's unit price; the
+                                            // template line itself keeps its stored price.
+                                            UnitPrice = Convert.ToDecimal(dt.Compute(formulastr, "false").ToString());
                                             // After a formula, the quantity is 1 unless the line's
-                                            // own unit is in the list. The tax-inclusive price is
-                                            // recomputed only in that case. Otherwise TaxUnitPrice
-                                            // keeps its earlier value.
+                                            // own unit is in the list, and the tax-inclusive price
+                                            // is recomputed from the formula price.
                                             quantity = 1;
                                             UnitD7List.ForEach(i =>
                                             {
                                                 if (i.UNIT == FeeTempDetail.UNIT)
                                                 {
                                                     quantity = i.QUANTITY;
-                                                    TaxUnitPrice = Math.Round(FeeTempDetail.UNITPRICE * taxrateb, 4, MidpointRounding.AwayFromZero);
                                                 }
                                             });
+                                            TaxUnitPrice = Math.Round(UnitPrice * taxrateb, 4, MidpointRounding.AwayFromZero);
                                         }
                                     }
                                     catch (Exception ex)
@@ -336,7 +337,9 @@ namespace JobCreateFee
                                     }
                                     else
                                     {
-                                        MsFeeCurr Curr = MsFeeCurrList.Find(x => x.CURR == FeeTempDetail.CURRENCY);
+                                        // A currency without a period rate takes its default rate
+                                        // from code_currency.
+                                        MsFeeCurr Curr = GetFeeCurrList(dbcon).Find(x => x.CURR == FeeTempDetail.CURRENCY);
                                         if (feeProject.FEETYPE == "2")
                                             EXCHANGERATE = Curr.CRDEFRATE;
                                         else
@@ -404,7 +407,7 @@ namespace JobCreateFee
                                 strInsertSql += "('" + Guid.NewGuid().ToString() + "',@BSNO,@FEETYPE,@FEENAME,@CUSTOMERTYPE,@CUSTOMERNAME,@UNIT";
                                 // UNITPRICE written here is the pre-tax price, or the price from
                                 // the formula when one was applied.
-                                strInsertSql += "," + FeeTempDetail.UNITPRICE + "," + quantity + "," + Amount + ",@CURRENCY," + EXCHANGERATE.ToString() + ",'','',0";
+                                strInsertSql += "," + UnitPrice + "," + quantity + "," + Amount + ",@CURRENCY," + EXCHANGERATE.ToString() + ",'','',0";
                                 strInsertSql += ",@ENTEROPERATOR,GETDATE(),0,0," + FeeTempDetail.SORT.ToString() + ",1,'',''";
                                 // Rows are always written with LOCALCURR 'RMB', INPUTMODE '自动方案'
                                 // and FEESTATUS 1.
@@ -445,6 +448,7 @@ namespace JobCreateFee
                         insertBSNOcmd.Parameters.AddWithValue("@FEETYPE", feeProject.FEETYPE ?? "");
                         insertBSNOcmd.ExecuteNonQuery();
                         dbcon.Close();
+                        scope.Complete();
 
                         // ISBSNO only marks the in-memory model as done. Nothing else in this
                         // method reads it.
@@ -683,9 +687,9 @@ namespace JobCreateFee
                     strSql.Append("P.SIZE,P.CTN,SUM(P.CTNNUM) AS CTNNUM,SUM(P.TEU) AS TEU,P.CTNALL");
                     strSql.Append(" from OP_CTN P ");
                     strSql.Append(" where p.bsno=@BSNO");
-                    // Sorting by PKGS descending is meant to put the order totals row first,
-                    // because only the first row is read as totals.
-                    strSql.Append(" GROUP BY P.SIZE,P.CTN,P.CTNALL  order by PKGS desc");
+                    // Only the first row is read as totals. Its CTNALL is empty, so sorting on
+                    // CTNALL puts it ahead of the container rows whatever its piece count.
+                    strSql.Append(" GROUP BY P.SIZE,P.CTN,P.CTNALL  order by CTNALL,PKGS desc");
                 }
                 else {
                     // With no BSNO, a sample row of 1 piece is used, together with every container
@@ -713,7 +717,7 @@ namespace JobCreateFee
                 strSql.Append("P.SIZE,P.CTN,SUM(P.CTNNUM) AS CTNNUM,SUM(P.TEU) AS TEU,P.CTNALL");
                 strSql.Append(" from OP_CTN P ");
                 strSql.Append(" where p.bsno=@BSNO");
-                strSql.Append(" GROUP BY P.SIZE,P.CTN,P.CTNALL  order by PKGS desc");
+                strSql.Append(" GROUP BY P.SIZE,P.CTN,P.CTNALL  order by CTNALL,PKGS desc");
                 return SetSeaeCtnUnitData(strSql, bstype, bsno, dbcon);
             }
             else if (bstype == "op_apply")
@@ -735,7 +739,7 @@ namespace JobCreateFee
                 strSql.Append("'' as SIZE,'' as CTN,SUM(P.CTNNUM) AS CTNNUM,0 AS TEU,P.CTNALL");
                 strSql.Append(" from crm_seaeorderctn P ");
                 strSql.Append(" where p.ordno=@BSNO");
-                strSql.Append(" GROUP BY P.CTNALL  order by PKGS desc ");
+                strSql.Append(" GROUP BY P.CTNALL  order by CTNALL,PKGS desc ");
                 return SetSeaeCtnUnitData(strSql, bstype, bsno, dbcon);
             }
             else if (bstype == "op_other")
@@ -757,7 +761,8 @@ namespace JobCreateFee
                 strSql.Append("P.SIZE,P.CTN,SUM(P.CTNNUM) AS CTNNUM,SUM(P.TEU) AS TEU,P.CTNALL");
                 strSql.Append(" from OP_CTN P ");
                 strSql.Append(" where p.bsno=@BSNO");
-                strSql.Append(" GROUP BY P.SIZE,P.CTN,P.CTNALL  order by PKGS desc");
+                // The totals row's CTN is empty, so it sorts first.
+                strSql.Append(" GROUP BY P.SIZE,P.CTN,P.CTNALL  order by CTN,PKGS desc");
                 return SetRailwayCtnUnitData(strSql, bsno, dbcon);
             }
             else if (bstype == "op_aire")
@@ -1106,10 +1111,10 @@ namespace JobCreateFee
                         Pmodel.QUANTITY = 1;
                         list.Add(Pmodel);
 
-                        pkgs = Convert.ToDecimal(dr["PKGS"]);
-                        kgs = Convert.ToDecimal(dr["KGS"]);
-                        cbm = Convert.ToDecimal(dr["CBM"]);
-                        netweight = Convert.ToDecimal(dr["NETWEIGHT"]);
+                        if (dr["PKGS"] != System.DBNull.Value) pkgs = Convert.ToDecimal(dr["PKGS"]);
+                        if (dr["KGS"] != System.DBNull.Value) kgs = Convert.ToDecimal(dr["KGS"]);
+                        if (dr["CBM"] != System.DBNull.Value) cbm = Convert.ToDecimal(dr["CBM"]);
+                        if (dr["NETWEIGHT"] != System.DBNull.Value) netweight = Convert.ToDecimal(dr["NETWEIGHT"]);
 
                         MsFeeUnitD7 Zmodel = new MsFeeUnitD7();
                         Zmodel.SUNIT = "Z-重量";

@@ -77,7 +77,7 @@ namespace JobCreateFee
                 // the content is sent as one line.
                 dicParm.Add("content", jParm.ToString().Replace("\r\n", ""));
 
-                log.Debug(string.Format("数据上传：{0}", dicParm.ToList()));
+                log.Debug(string.Format("数据上传：{0}", JsonConvert.SerializeObject(dicParm)));
 
                 string realRet = WebRequestHelper.DoPost(reqUrl, dicParm, requestTimeoutSeconds * 1000);
 
@@ -95,9 +95,10 @@ namespace JobCreateFee
                         using (SqlConnection Conn = new SqlConnection(connectString))
                         {
                             Conn.Open();
-                            // All inserts share one connection with no transaction. If one booking
-                            // fails partway, rows already written stay, including that booking's
-                            // container rows, and the rest of the list is skipped.
+                            // All inserts share one connection and one transaction. If one booking
+                            // fails, nothing of the list is kept and the window is fetched again on
+                            // the next run.
+                            SqlTransaction tran = Conn.BeginTransaction();
                             foreach (JsonBook book in retObj.data)
                             {
                                 // This one id ties the container rows (ORDNO), the order (BSNO)
@@ -107,9 +108,8 @@ namespace JobCreateFee
 
                                 List<JsonCtn> tmpCntData=book.contains;
                                 // The service sends containers under either name. If both are
-                                // null, the foreach below throws and the inner catch ends the
-                                // whole batch.
-                                if(tmpCntData==null) tmpCntData=book.containerDTOS;
+                                // null, the booking has no container rows.
+                                if(tmpCntData==null) tmpCntData=book.containerDTOS ?? new List<JsonCtn>();
 
                                 string ctnStr = "";
                                 string ctnStr1 = "";
@@ -190,10 +190,12 @@ namespace JobCreateFee
                                     string ctnSqlVal = " values (@ctnId,@ordNo,@ctnAll,@ctnNum,'','',0,@kgs,0,'','','','')";
                                     string realCtnSql = ctnSql + ctnSqlVal;
                                     SqlCommand ctnComm = new SqlCommand(realCtnSql, Conn);
+                                    ctnComm.Transaction = tran;
                                     ctnComm.Parameters.AddWithValue("@ctnId", System.Guid.NewGuid().ToString());
                                     ctnComm.Parameters.AddWithValue("@ordNo", tmpSeaId);
-                                    ctnComm.Parameters.AddWithValue("@ctnAll", ctn.boxType);
-                                    ctnComm.Parameters.AddWithValue("@ctnNum", ctn.boxQuantity);
+                                    // A missing box type is stored as "" and a missing quantity as NULL.
+                                    ctnComm.Parameters.AddWithValue("@ctnAll", ctn.boxType ?? "");
+                                    ctnComm.Parameters.AddWithValue("@ctnNum", (object)ctn.boxQuantity ?? DBNull.Value);
                                     ctnComm.Parameters.AddWithValue("@kgs", tmpGroWeight);
                                     ctnComm.ExecuteNonQuery();
 
@@ -236,6 +238,7 @@ namespace JobCreateFee
                                 string orderSqlVal = " values (@bsno,@orStatus,@bsDate,'',@customerName,@shipper,@consignee,@notifyParty,@carrier,@vessel,@voyNo,@etd,@placeReceipt,@portLoadId,@portLoad,@portDischargeId,@portDischarge,'',@placeDelivery,@destinationId,@destination,'','','','',@blFrt,'','',@service,@marks,@noPkgs,@description,@goodsName,@grossWeightText,@measurement,@pkgs,@kindPkgs,@kgs,@cbm,'','','','',@cargoId,'','',@reeferF,@tempId,@tempSet,'','',0,@remark,'','',@lane,@serviceContractNo,@custNo,@custAttn,@custTel,'')";
                                 string realOrderSql = orderSql + orderSqlVal;
                                 SqlCommand orderComm = new SqlCommand(realOrderSql, Conn);
+                                orderComm.Transaction = tran;
                                 orderComm.Parameters.AddWithValue("@bsno", tmpSeaId);
                                 orderComm.Parameters.AddWithValue("@orStatus", book.scope);
                                 orderComm.Parameters.AddWithValue("@bsDate", trustDate);
@@ -288,6 +291,7 @@ namespace JobCreateFee
                                 //记录任务
                                 string taskSql = " INSERT INTO  [t_op_task] ([任务编号],[上级任务号],[任务类型],[任务来源],[任务状态],[任务说明],[发起人],[录入日期],[任务开始时间],[完成方式],[完成时间],[KPI值],[提单号],[文件编号],[邮件编号],[电子档案路径],[是否公共],[任务相关人员],[SEA编号]) select newid(),null,'EDI订舱','FTP','未开始',@taskDesc,'DEMO-SA',GETDATE(),GETDATE(),'手动',NULL,0,'',null,null,null,0,@taskEmployee,@seaId ";
                                 SqlCommand taskComm = new SqlCommand(taskSql, Conn);
+                                taskComm.Transaction = tran;
                                 taskComm.Parameters.AddWithValue("@taskDesc", "客户订舱:" + book.dischargePort);
                                 // A missing TaskEmployee setting is stored as "" so the parameter
                                 // is still supplied.
@@ -295,18 +299,23 @@ namespace JobCreateFee
                                 taskComm.Parameters.AddWithValue("@seaId", tmpSeaId);
                                 taskComm.ExecuteNonQuery();
                             }
+                            tran.Commit();
                             Conn.Close();
                         }
                     }
                     catch (Exception e)
                     {
-                        // Only the message is logged. The time file is still written after this.
+                        // Only the message is logged. The time file is left as it was, so the
+                        // same window is fetched again.
                         log.Debug("记录插入错误：" + e.Message);
+                        return;
                     }
                 }
                 else
                 {
                     log.Debug("数据返回信息：" + retObj.msg);
+                    // An error reply stores nothing, so the time file is left as it was.
+                    if (!retObj.flag) return;
                 }
 
                 //写入时间，供下次取值

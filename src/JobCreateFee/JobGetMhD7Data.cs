@@ -283,13 +283,12 @@ namespace JobCreateFee
                                                         NewCtn.Cbm = Convert.ToDecimal(drMh["Measurement"]);
                                                         NewCtn.Kgs = Convert.ToDecimal(drMh["Weight"]);
                                                         int teu = 1;
-                                                        // TEU is 2 only when "40" occurs after the first
-                                                        // character of the booking's container type code,
-                                                        // and 1 otherwise. For example, "X40Y" gives 2,
-                                                        // while a code that begins with "40" or has no "40"
-                                                        // gives 1. This value feeds both the per-container
-                                                        // TEU and the per-type TEU totals.
-                                                        if (ContainerTypeCode.IndexOf("40") > 0)
+                                                        // TEU is 2 when "40" occurs anywhere in the
+                                                        // booking's container type code, and 1 otherwise.
+                                                        // For example, "40HQ" gives 2 and "22G1" gives 1.
+                                                        // This value feeds both the per-container TEU and
+                                                        // the per-type TEU totals.
+                                                        if (ContainerTypeCode.IndexOf("40") >= 0)
                                                         {
                                                             teu = 2;
                                                         }

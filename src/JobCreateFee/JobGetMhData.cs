@@ -241,13 +241,11 @@ namespace JobCreateFee
                                                     NewCtn.Kgs = Convert.ToDecimal(MHRow["Weight"]);
                                                     int Teu = 1;
                                     
-                                                    // Teu becomes 2 only when "40" appears after the
-                                                    // first character of the raw carrier code, since
-                                                    // IndexOf returns 0 for a match at the start. For
-                                                    // example, "X40" gives 2, while "40X" and "20GP"
-                                                    // give 1. The value is then summed into both the
-                                                    // container entry and its type group.
-                                                    if (ContainerTypeCode.IndexOf("40")>0) 
+                                                    // Teu becomes 2 when "40" appears anywhere in the
+                                                    // raw carrier code. For example, "40HQ" gives 2,
+                                                    // while "20GP" gives 1. The value is then summed
+                                                    // into both the container entry and its type group.
+                                                    if (ContainerTypeCode.IndexOf("40")>=0) 
                                                     {
                                                         Teu = 2;
                                                     }

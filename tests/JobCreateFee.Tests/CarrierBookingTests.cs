@@ -10,11 +10,11 @@ namespace JobCreateFee.Tests
             "insert into uLocation (Location, LocationCode) values ('Shanghai', 'CNSHA'), ('Los Angeles', 'USLAX'), ('Chicago,IL', 'USCHI');" +
             "insert into uBooking (BookingId, OceanBLNo, ServiceId, IsNonOperReefer, ServiceContract, Comment, Vessel, Voyage, POL, POD, TermsCode, FinalDest, FinalDestCountry, FinalDestCountryStateCode, PaymentTypeDescription, ShipperDescription, MarksNumbers, HarmonizedCode, PackageType, BLShipper, BLShipperAddress, BLShipperContact, BLConsignee, BLConsigneeAddress, BLConsigneeContact, BLNotify1, BLNotify1Address, BLNotify1Contact) values " +
             "(100, 'MBL0001', 1, 1, 'SC001', 'NOTE', 'EVER GIVEN', '001E', 'Shanghai', 'Los Angeles', 'CYCY', 'Chicago', 'United States', 'IL', 'Prepaid', 'TOYS', 'N/M', '9503', 'CTNS', 'SHIPPER CO', 'SHANGHAI', '', 'CONSIGNEE INC', 'CHICAGO', 'TEL 1', 'SAME AS CONSIGNEE', '', '');" +
-            "insert into uContainer (ContainerId, BookingId, ContainerNumber, SealNumber, ContainerTypeCode) values (1, 100, 'TGHU1000001', 'S1', '45G1'), (2, 100, 'TGHU2000002', 'S2', '22G1');" +
+            "insert into uContainer (ContainerId, BookingId, ContainerNumber, SealNumber, ContainerTypeCode) values (1, 100, 'TGHU1000001', 'S1', '40HQ'), (2, 100, 'TGHU2000002', 'S2', '22G1');" +
             "insert into uBookingLine (LineId, BookingId, ContainerId, Quantity, Measurement, Weight) values (1, 100, 1, 10, 5.5, 1000), (2, 100, 1, 20, 4.5, 2000), (3, 100, 2, 5, 2.25, 800)");
 
         private const string CargoCodes =
-            "insert into t_code_ctn (代码, 箱型, 尺寸, 表现形式, MHEDI代码) values ('40HC', 'HC', '40', '40HC', '45G1'), ('20GP', 'GP', '20', '20GP', '22G1');" +
+            "insert into t_code_ctn (代码, 箱型, 尺寸, 表现形式, MHEDI代码) values ('40HC', 'HC', '40', '40HC', '40HQ'), ('20GP', 'GP', '20', '20GP', '22G1');" +
             "insert into t_code_items (运输条款, MHEDI代码) values ('CY-CY', 'CYCY');" +
             "insert into t_code_free (付费方式, MHEDI代码) values ('预付', 'Prepaid');" +
             "insert into t_code_vessel (VS_ID, 英文船名) values (1, 'EVER GIVEN');" +
@@ -34,7 +34,7 @@ namespace JobCreateFee.Tests
 
             DataTable ctn = JobTestHelper.Query(db, "select 代码, 尺寸, 箱型, 数量, TEU, 表现形式, 箱号, 封号, 件数, 包装, 重量, 尺码 from t_op_ctn where 编号='SE26000001' order by CTN_ID");
             Assert.Equal(2, ctn.Rows.Count);
-            Assert.Equal(new object[] { "40HC", "40", "HC", 1, 1, "40HC", "TGHU1000001", "S1", 30, "CTNS", 3000m, 10m }, ctn.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "40HC", "40", "HC", 1, 2, "40HC", "TGHU1000001", "S1", 30, "CTNS", 3000m, 10m }, ctn.Rows[0].ItemArray);
             Assert.Equal(new object[] { "20GP", "20", "GP", 1, 1, "20GP", "TGHU2000002", "S2", 5, "CTNS", 800m, 2.25m }, ctn.Rows[1].ItemArray);
             DataRow seae = JobTestHelper.Query(db, "select * from t_op_seae").Rows[0];
             Assert.Equal(new object[] { "SC001", "NOTE", "EVER GIVEN", "001E", "Shanghai", "Los Angeles", "Chicago,IL", "CY-CY", "预付", "TOYS", "N/M", "9503", "CTNS", "AEX1" },
@@ -45,7 +45,7 @@ namespace JobCreateFee.Tests
             Assert.Equal("CONSIGNEE INC" + Environment.NewLine + "CHICAGO" + Environment.NewLine + "TEL 1", seae["收货人代码"]);
             Assert.Equal("SAME AS CONSIGNEE", seae["通知人代码"]);
             Assert.Equal(new DateTime(2026, 12, 20), seae["开船日期"]);
-            Assert.Equal(new object[] { 1, 1, 2, 1, 0, 1, 0, DBNull.Value },
+            Assert.Equal(new object[] { 1, 1, 3, 1, 0, 1, 0, DBNull.Value },
                 new[] { "箱型1", "箱型7", "箱TEU", "合计20", "合计40", "合计40H", "合计45", "箱型3" }.Select(c => seae[c]));
         }
 
@@ -71,7 +71,7 @@ namespace JobCreateFee.Tests
             string db = JobTestHelper.Database("d7",
                 "insert into op_seae (BSNO, MBLNO) values ('BS26000001', 'MBL0001');" +
                 "insert into code_ctn (CTNID, CTNTYPE, CTNSIZE, CTN) values ('C40HC', 'HC', '40', '40HC'), ('C20GP', 'GP', '20', '20GP');" +
-                "insert into code_ctn_edi (CTNID, EDINAME, EDICODE) values ('C40HC', 'MHEDI', '45G1'), ('C20GP', 'MHEDI', '22G1');" +
+                "insert into code_ctn_edi (CTNID, EDINAME, EDICODE) values ('C40HC', 'MHEDI', '40HQ'), ('C20GP', 'MHEDI', '22G1');" +
                 "insert into code_service_edi (SERVICE, EDINAME, EDICODE) values ('CY-CY', 'MHEDI', 'CYCY');" +
                 "insert into code_frt (FRT, MHEDI) values ('预付', 'Prepaid')");
 
@@ -79,12 +79,12 @@ namespace JobCreateFee.Tests
 
             DataTable ctn = JobTestHelper.Query(db, "select CTNCODE, SIZE, CTN, CTNNUM, TEU, CTNALL, CNTRNO, SEALNO, PKGS, KINDPKGS, KGS, CBM from op_ctn where BSNO='BS26000001' order by CTNALL desc");
             Assert.Equal(2, ctn.Rows.Count);
-            Assert.Equal(new object[] { "C40HC", "40", "HC", 1, 1, "40HC", "TGHU1000001", "S1", 30, "CTNS", 3000m, 10m }, ctn.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "C40HC", "40", "HC", 1, 2, "40HC", "TGHU1000001", "S1", 30, "CTNS", 3000m, 10m }, ctn.Rows[0].ItemArray);
             Assert.Equal(new object[] { "C20GP", "20", "GP", 1, 1, "20GP", "TGHU2000002", "S2", 5, "CTNS", 800m, 2.25m }, ctn.Rows[1].ItemArray);
             DataRow seae = JobTestHelper.Query(db, "select * from op_seae").Rows[0];
             Assert.Equal(new object[] { "SC001", "EVER GIVEN", "001E", "Chicago,IL", "CY-CY", "预付", "9503", "AEX1", 35, 3800m, 12.25m, "35CTNS", "40HC*1 20GP*1" },
                 new[] { "SERVICECONTRACTNO", "VESSEL", "VOYNO", "DESTINATION", "SERVICE", "BLFRT", "HSCODE", "LANE", "PKGS", "KGS", "CBM", "NOPKGS", "CNTRTOTAL" }.Select(c => seae[c]));
-            Assert.Equal(new object[] { "CNSHA", "USLAX", "USCHI", 1, 1, 2 }, new[] { "PORTLOADID", "PORTDISCHARGEID", "DESTINATIONID", "CNTR4", "CNTR1", "TEU" }.Select(c => seae[c]));
+            Assert.Equal(new object[] { "CNSHA", "USLAX", "USCHI", 1, 1, 3 }, new[] { "PORTLOADID", "PORTDISCHARGEID", "DESTINATIONID", "CNTR4", "CNTR1", "TEU" }.Select(c => seae[c]));
         }
     }
 }

@@ -8,6 +8,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace JobCreateFee
 {
@@ -38,9 +39,9 @@ namespace JobCreateFee
                     {
                         FileInfo finfo = new FileInfo(filestr);
                         string file = File.ReadAllText(filestr);
-                        // Segments are split on every apostrophe, including an escaped "?'", so
-                        // release characters inside a segment break it in two.
-                        string[] row = file.Split('\'');
+                        // Segments are split on each apostrophe that is not released by "?"
+                        // (an even run of "?" before it releases only itself).
+                        string[] row = Regex.Split(file, @"(?<=(?:^|[^?])(?:\?\?)*)'");
                         string MBLNO = "";
                         string Dischargeportcode = "";
                         string Dischargeportname = "";
@@ -366,15 +367,17 @@ namespace JobCreateFee
         {
             SqlConnection mySqlConnection = null;
             SqlCommand myCommand = new SqlCommand();
-            mySqlConnection = new SqlConnection(connStr);
-            mySqlConnection.Open();
-            myCommand.CommandText = SqlStr;
-            myCommand.Connection = mySqlConnection;
-            myCommand.CommandType = CommandType.Text;
-            myCommand.Parameters.AddRange(parameters);
-            int result = myCommand.ExecuteNonQuery();
-            mySqlConnection.Close();
-            return result;
+            using (mySqlConnection = new SqlConnection(connStr))
+            {
+                mySqlConnection.Open();
+                myCommand.CommandText = SqlStr;
+                myCommand.Connection = mySqlConnection;
+                myCommand.CommandType = CommandType.Text;
+                myCommand.Parameters.AddRange(parameters);
+                int result = myCommand.ExecuteNonQuery();
+                mySqlConnection.Close();
+                return result;
+            }
         }
 
         public static int SaveMail(string connStr, string sendto, string title, string body, string smtpid)

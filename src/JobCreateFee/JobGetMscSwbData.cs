@@ -172,8 +172,9 @@ namespace JobCreateFee
                 SqlDataAdapter command = new SqlDataAdapter(SQLString, dbcon);
                 command.Fill(ds, "ds");
             }
-            catch (SqlException)
+            catch (SqlException ex)
             {
+                throw new Exception(ex.Message);
             }
             finally { dbcon.Close(); }   //关闭连接
             DataTable res = null;
@@ -191,7 +192,7 @@ namespace JobCreateFee
                 try
                 {
                     if (dbcon.State != ConnectionState.Open) dbcon.Open();
-                    cmd.CommandTimeout = 120000;
+                    cmd.CommandTimeout = 120;
                     cmd.Transaction = dbcon.BeginTransaction();
                     int rows = cmd.ExecuteNonQuery();
                     cmd.Transaction.Commit();
@@ -377,9 +378,13 @@ namespace JobCreateFee
                         log.Debug("开始上传NASS");
                         if (UpLoadProFile(filename_src, Nassip, "user", "user", mainNo, bsno, nFID, filetype, dbcon, connStrFile, out guadanPath, isAddMblNoAsFilePre))
                         {
+                            //修改相应表的大小
+                            updateGuadanFilecount(nFID, bsno, dbcon,connStrFile);
                         }
-                        //修改相应表的大小
-                        updateGuadanFilecount(nFID, bsno, dbcon,connStrFile);
+                        else
+                        {
+                            isSuccess = false;
+                        }
                     }
                     finally
                     {
@@ -475,7 +480,7 @@ namespace JobCreateFee
                 jg = ExecuteNassDbCommand(cmd, connStrFile);
             }
             log.Debug("更新t_op_file_items");    
-            return jg >= 0;
+            return jg > 0;
         }
 
 
@@ -699,6 +704,7 @@ namespace JobCreateFee
             catch (System.Exception ex)
             {
                 log.Debug("复制文件到Nass服务器发生错误" + ex.Message);
+                throw;
             }
         }
         #endregion

@@ -24,13 +24,20 @@ namespace JobCreateFee.Tests
             };
         }
 
+        /// <summary>An empty time file, a cargo database and the booking service's data folder.</summary>
+        private static string NewRun(out string db)
+        {
+            File.WriteAllText(CfgPath, "");
+            db = JobTestHelper.Database("cargo");
+            string data = JobTestHelper.TempFolder();
+            Directory.CreateDirectory(Path.Combine(data, "bookings"));
+            return data;
+        }
+
         [Fact]
         public async Task JobSellelorBooking_InsertsNewBookingsAndSavesTheWindowEnd()
         {
-            File.WriteAllText(CfgPath, "");
-            string db = JobTestHelper.Database("cargo");
-            string data = JobTestHelper.TempFolder();
-            Directory.CreateDirectory(Path.Combine(data, "bookings"));
+            string data = NewRun(out string db);
             long assigned = Millis(DateTime.Now.AddHours(-1));
             File.WriteAllText(Path.Combine(data, "bookings", "1.json"), new JObject
             {
@@ -78,10 +85,7 @@ namespace JobCreateFee.Tests
         [Fact]
         public async Task JobSellelorBooking_KeepsNothingAndTheWindowWhenABookingFails()
         {
-            File.WriteAllText(CfgPath, "");
-            string db = JobTestHelper.Database("cargo");
-            string data = JobTestHelper.TempFolder();
-            Directory.CreateDirectory(Path.Combine(data, "bookings"));
+            string data = NewRun(out string db);
             long assigned = Millis(DateTime.Now.AddHours(-1));
             File.WriteAllText(Path.Combine(data, "bookings", "1.json"), new JObject
             {

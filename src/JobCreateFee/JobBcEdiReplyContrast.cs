@@ -53,19 +53,18 @@ namespace JobCreateFee
                         string MessageFunctionCode = "";
                         log.Debug("文件名" + finfo.Name);
                         List<JsonCtn> Containerlist = new List<JsonCtn>();
-                        foreach (var s in row)
+                        foreach (var segment in row)
                         {
-                            string rrfstr = s;
-                            if (string.IsNullOrEmpty(rrfstr))
+                            if (string.IsNullOrEmpty(segment))
                             {
                                 continue;
                             }
-                            string sts = "";
-                            if (rrfstr.Length >= 3)
-                                sts = rrfstr.Substring(0, 3);
-                            if (sts == "RFF")
+                            string strtype = "";
+                            if (segment.Length >= 3)
+                                strtype = segment.Substring(0, 3);
+                            if (strtype == "RFF")
                             {
-                                string rff = GetPosStringplus(rrfstr, 2);
+                                string rff = GetPosStringplus(segment, 2);
                                 string rff1 = GetPosString(rff, 1); //group No.3  B/L Reference No.
                                 string rff2 = GetPosString(rff, 2);
                                 // Only an RFF qualified "BN" gives the number; it is used as the
@@ -75,10 +74,10 @@ namespace JobCreateFee
                                     MBLNO = rff2;
                                 }
                             }
-                            if (sts == "LOC")
+                            if (strtype == "LOC")
                             {
-                                string loc1 = GetPosStringplus(rrfstr, 2); //group No.7. Place/Location Qualifier
-                                string loc2 = GetPosStringplus(rrfstr, 3);
+                                string loc1 = GetPosStringplus(segment, 2); //group No.7. Place/Location Qualifier
+                                string loc2 = GetPosStringplus(segment, 3);
                                 // Only qualifier 11 is handled. The first one sets both the
                                 // discharge port and the destination; each later one overwrites
                                 // only the destination, so the last LOC+11 counts as the
@@ -106,33 +105,33 @@ namespace JobCreateFee
                                         break;
                                 }
                             }
-                            if (sts == "TMP")
+                            if (strtype == "TMP")
                             {
                                 // Takes the first ':' component of the third element, e.g.
                                 // "TMP+2+-18:CEL" gives "-18".
-                                TMPstr = GetPosString(GetPosStringplus(rrfstr, 3), 1);
+                                TMPstr = GetPosString(GetPosStringplus(segment, 3), 1);
                             }
-                            if (sts == "EQD")
+                            if (strtype == "EQD")
                             {
                                 // Holds the latest EQD type so the EQN after it is paired with
                                 // that type; an EQN before any EQD gets an empty type.
-                                CTNTYPE = GetPosStringplus(rrfstr, 4); //group No.15  Container size and type identification
+                                CTNTYPE = GetPosStringplus(segment, 4); //group No.15  Container size and type identification
                             }
-                            if (sts == "EQN")
+                            if (strtype == "EQN")
                             {
                                 // The quantity is kept as text and compared as text later, so "02"
                                 // and "2" count as different.
-                                var Ctn_NUM = GetPosStringplus(rrfstr, 2); //Equipment quantity资料元6350
-                                JsonCtn Ctm = new JsonCtn();
-                                Ctm.CTNTYPE = CTNTYPE;
-                                Ctm.CTNNUM = Ctn_NUM;
-                                Containerlist.Add(Ctm);
+                                var Ctn_NUM = GetPosStringplus(segment, 2); //Equipment quantity资料元6350
+                                JsonCtn newctn = new JsonCtn();
+                                newctn.CTNTYPE = CTNTYPE;
+                                newctn.CTNNUM = Ctn_NUM;
+                                Containerlist.Add(newctn);
                             }
-                            if (sts == "BGM")
+                            if (strtype == "BGM")
                             {
                                 // The fifth '+' element of BGM must be "AP" for the file to be
                                 // compared.
-                                MessageFunctionCode = GetPosStringplus(rrfstr, 5);
+                                MessageFunctionCode = GetPosStringplus(segment, 5);
                             }
                         }
 
@@ -141,18 +140,18 @@ namespace JobCreateFee
                         if (!string.IsNullOrEmpty(MBLNO) && MessageFunctionCode == "AP")
                         {
                             log.Debug("提单号：" + MBLNO);
-                            var opseaejosn = GetOPSEAE(CargosqlStr, MBLNO);//查出提单
+                            var opseaejson = GetOPSEAE(CargosqlStr, MBLNO);//查出提单
                             // GetOPSEAE never returns null; an order that is not found shows up as
                             // an empty BSNO.
-                            if (opseaejosn != null && !string.IsNullOrEmpty(opseaejosn.BSNO))
+                            if (opseaejson != null && !string.IsNullOrEmpty(opseaejson.BSNO))
                             {
                                 bool ISBEUPDATE = false;//对比标识
                                 //港口只对比代码
                                 string bodystr = "";
                                 //具体比较
-                                if (opseaejosn.CTNLIST != null && opseaejosn.CTNLIST.Count > 0 && Containerlist != null && Containerlist.Count > 0)
+                                if (opseaejson.CTNLIST != null && opseaejson.CTNLIST.Count > 0 && Containerlist != null && Containerlist.Count > 0)
                                 {
-                                    foreach (JsonCtn ctn in opseaejosn.CTNLIST)
+                                    foreach (JsonCtn ctn in opseaejson.CTNLIST)
                                     {
                                         bool isfind = false;
                                         // Every EDI line of the same type is compared, so two EQN
@@ -186,31 +185,31 @@ namespace JobCreateFee
 
                                 // Ports are compared by code only; a missing order code (empty
                                 // string) against a non-empty EDI code counts as a mismatch.
-                                if (opseaejosn.PORTDISCHARGID != Dischargeportcode)
+                                if (opseaejson.PORTDISCHARGID != Dischargeportcode)
                                 {
-                                    bodystr += "\r\n" + "卸货港代码不一致:" + opseaejosn.PORTDISCHARGID + "----" + Dischargeportcode;
+                                    bodystr += "\r\n" + "卸货港代码不一致:" + opseaejson.PORTDISCHARGID + "----" + Dischargeportcode;
                                     ISBEUPDATE = true;
                                 }
-                                if (opseaejosn.DESTINATIONID != Destinationcode)
+                                if (opseaejson.DESTINATIONID != Destinationcode)
                                 {
-                                    bodystr += "\r\n" + "目的地代码不一致:" + opseaejosn.DESTINATIONID + "----" + Destinationcode;
+                                    bodystr += "\r\n" + "目的地代码不一致:" + opseaejson.DESTINATIONID + "----" + Destinationcode;
                                     ISBEUPDATE = true;
                                 }
-                                if (opseaejosn.TMPSTR != TMPstr)
+                                if (opseaejson.TMPSTR != TMPstr)
                                 {
-                                    bodystr += "\r\n" + "温度不一致:" + opseaejosn.TMPSTR + "----" + TMPstr;
+                                    bodystr += "\r\n" + "温度不一致:" + opseaejson.TMPSTR + "----" + TMPstr;
                                     ISBEUPDATE = true;
                                 }
 
                                 if (ISBEUPDATE)//发邮件
                                 {
-                                    // Without a StmpID this takes the GID of whichever row of
+                                    // Without an SmtpID this takes the GID of whichever row of
                                     // Mail_Send_Smtp comes first, or an empty string if the table
                                     // is empty.
-                                    string mailGId = GetMailStmp(CargosqlStr);
+                                    string mailGId = GetMailSmtp(CargosqlStr);
                                     // The mail is only queued in Mail_Send with status 'Create';
                                     // it is sent elsewhere.
-                                    SaveMail(CargosqlStr, opseaejosn.EMAIL, "CMA订舱信息不一致:" + MBLNO, bodystr, mailGId);
+                                    SaveMail(CargosqlStr, opseaejson.EMAIL, "CMA订舱信息不一致:" + MBLNO, bodystr, mailGId);
                                 }
                             }
                             // Deletes an earlier archived copy of the same name first, so
@@ -268,38 +267,37 @@ namespace JobCreateFee
         }
 
         /// <summary>
-        /// The parameter named BSNO holds the master B/L number. Returns an empty object when no
-        /// row matches.
+        /// Finds the order by its master B/L number. Returns an empty object when no row matches.
         /// </summary>
-        public static JsonOpSeae GetOPSEAE(string connStr, string BSNO)
+        public static JsonOpSeae GetOPSEAE(string connStr, string MBLNO)
         {
-            JsonOpSeae jation = new JsonOpSeae();
+            JsonOpSeae opseae = new JsonOpSeae();
             // The operator's e-mail is looked up by employee name; with no match it is an empty
             // string, which is still queued as the recipient.
             string sql = " select top 1 主提单号,编号,卸货港,卸货代码,目的地,目的地代码,isnull(设置温度,'') 设置温度,isnull((select top 1 邮箱 from t_sys_employee where 姓名=t_op_seae.操作员),'') 邮箱 from " +
                 " t_op_seae where 主提单号=@MBLNO ";
-            DataTable rr = QuerySql(connStr, sql, new SqlParameter("@MBLNO", BSNO ?? ""));
+            DataTable dt = QuerySql(connStr, sql, new SqlParameter("@MBLNO", MBLNO ?? ""));
             // Count is never negative, so this test always passes; the loop runs at most once
             // because of "top 1".
-            if (rr.Rows.Count >= 0)
+            if (dt.Rows.Count >= 0)
             {
-                foreach (DataRow row in rr.Rows)
+                foreach (DataRow row in dt.Rows)
                 {
-                    jation.PORTDISCHARG = row["卸货港"].ToString();
-                    jation.PORTDISCHARGID = row["卸货代码"].ToString();
-                    jation.TMPSTR = row["设置温度"].ToString();
-                    jation.BSNO = row["编号"].ToString();
-                    jation.EMAIL = row["邮箱"].ToString();
-                    jation.DESTINATION = row["目的地"].ToString();
-                    jation.DESTINATIONID = row["目的地代码"].ToString();
+                    opseae.PORTDISCHARG = row["卸货港"].ToString();
+                    opseae.PORTDISCHARGID = row["卸货代码"].ToString();
+                    opseae.TMPSTR = row["设置温度"].ToString();
+                    opseae.BSNO = row["编号"].ToString();
+                    opseae.EMAIL = row["邮箱"].ToString();
+                    opseae.DESTINATION = row["目的地"].ToString();
+                    opseae.DESTINATIONID = row["目的地代码"].ToString();
                     // Container quantities are summed per EDI type code, so several lines of one
                     // type make a single total to compare against EQN.
                     sql = " select t_code_ctn.EDI代码,sum(t_op_ctn.数量) 数量 from t_op_ctn INNER JOIN t_code_ctn ON t_op_ctn.代码 = t_code_ctn.代码 where t_op_ctn.编号=@BSNO GROUP BY t_code_ctn.EDI代码 ";
                     List<JsonCtn> ctnlist = new List<JsonCtn>();
-                    DataTable ctntabel = QuerySql(connStr, sql, new SqlParameter("@BSNO", jation.BSNO));
-                    if (ctntabel.Rows.Count >= 0)
+                    DataTable ctntable = QuerySql(connStr, sql, new SqlParameter("@BSNO", opseae.BSNO));
+                    if (ctntable.Rows.Count >= 0)
                     {
-                        foreach (DataRow rowctn in ctntabel.Rows)
+                        foreach (DataRow rowctn in ctntable.Rows)
                         {
                             JsonCtn newctn = new JsonCtn();
                             newctn.CTNTYPE = rowctn["EDI代码"].ToString();
@@ -307,10 +305,10 @@ namespace JobCreateFee
                             ctnlist.Add(newctn);
                         }
                     }
-                    jation.CTNLIST = ctnlist;
+                    opseae.CTNLIST = ctnlist;
                 }
             }
-            return jation;
+            return opseae;
         }
 
         public static DataTable QuerySql(string connStr, string condition)
@@ -335,13 +333,13 @@ namespace JobCreateFee
             return dt;
         }
 
-        public static string GetMailStmp(string connStr, string StmpID = "")
+        public static string GetMailSmtp(string connStr, string SmtpID = "")
         {
             string rstr = "";
             string sql = " select * from Mail_Send_Smtp ";
-            if (StmpID != "")
+            if (SmtpID != "")
                 sql += " WHERE GID=@GID";
-            DataTable dttab = QuerySql(connStr, sql, new SqlParameter("@GID", StmpID ?? ""));
+            DataTable dttab = QuerySql(connStr, sql, new SqlParameter("@GID", SmtpID ?? ""));
             if (dttab.Rows.Count > 0)
             {
                 rstr = dttab.Rows[0]["GID"].ToString();

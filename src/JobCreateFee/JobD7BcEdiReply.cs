@@ -40,7 +40,7 @@ namespace JobCreateFee
                             FileInfo finfo = new FileInfo(filestr);
                             string file = File.ReadAllText(filestr);
                             string[] row = file.Split('\'');
-                            string BSNO = "";
+                            string CUSTNO = "";
                             log.Debug("文件名" + finfo.Name);
                             foreach (var s in row)
                             {
@@ -49,15 +49,15 @@ namespace JobCreateFee
                                     continue;
                                 }
                                 log.Debug(s ?? "");
-                                string rrfstr = s.TrimStart();
+                                string segment = s.TrimStart();
                                 // Only the first three characters, the segment tag, are looked at; the
                                 // length check above keeps Substring from throwing, so any segment
                                 // under 10 characters is skipped even if it is a UCM.
-                                string sts = rrfstr.Substring(0, 3);
-                                if (sts == "UCM")
+                                string strtype = segment.Substring(0, 3);
+                                if (strtype == "UCM")
                                 {
                                     log.Debug("UCM" + s);
-                                    // The element after the first '+' (index 1) becomes BSNO; with
+                                    // The element after the first '+' (index 1) becomes CUSTNO; with
                                     // several UCM segments the last one wins.
                                     var bnr = s.Split('+');
                                     int j = 0;
@@ -66,8 +66,8 @@ namespace JobCreateFee
                                         log.Debug("UCMstr" + bn);
                                         if (j == 1)
                                         {
-                                            BSNO = bn;
-                                            log.Debug("业务编号：" + BSNO);
+                                            CUSTNO = bn;
+                                            log.Debug("业务编号：" + CUSTNO);
                                         }
                                         j++;
                                     }
@@ -76,21 +76,21 @@ namespace JobCreateFee
 
                             // A file with no UCM reference is neither recorded nor archived, so it
                             // stays in the folder and is read again on every run.
-                            if (!string.IsNullOrEmpty(BSNO))
+                            if (!string.IsNullOrEmpty(CUSTNO))
                             {
-                                log.Debug("业务编号：" + BSNO);
+                                log.Debug("业务编号：" + CUSTNO);
                                 using (SqlConnection dbcon = new SqlConnection(CargosqlStr))
                                 {
                                     dbcon.Open();
                                     // The UCM value is matched against CUSTNO, and the BSNO of the
                                     // matching row is what the insert uses.
-                                    var BSNOs = GETBSNO(BSNO, dbcon);
-                                    string qrstr = " insert op_status (ST_ID,BSNO,STATUS,ISCOMP,COMPTIME,COMPOP,INPUTTIME,STTYPE) " +
+                                    var opseae = GETBSNO(CUSTNO, dbcon);
+                                    string insStr = " insert op_status (ST_ID,BSNO,STATUS,ISCOMP,COMPTIME,COMPOP,INPUTTIME,STTYPE) " +
                                         " Select NEWID(),BSNO,'订舱已接收',1,GETDATE(),'ADMIN',GETDATE(),'1' FROM OP_SEAE WHERE BSNO=@BSNO";
-                                    SqlCommand rrs = new SqlCommand(qrstr, dbcon);
+                                    SqlCommand insCommand = new SqlCommand(insStr, dbcon);
                                     // The BSNO of the returned object, or "" when no order matched, binds to @BSNO.
-                                    rrs.Parameters.AddWithValue("@BSNO", BSNOs.BSNO ?? "");
-                                    rrs.ExecuteNonQuery();
+                                    insCommand.Parameters.AddWithValue("@BSNO", opseae.BSNO ?? "");
+                                    insCommand.ExecuteNonQuery();
                                     dbcon.Close();
                                 }
                                 //文件复制
@@ -114,13 +114,13 @@ namespace JobCreateFee
         }
 
         //通过委托编号查业务编号及状态
-        public static D7OPSEAE GETBSNO(string MBLNO, SqlConnection dbcon)
+        public static D7OPSEAE GETBSNO(string CUSTNO, SqlConnection dbcon)
         {
             D7OPSEAE rtr = new D7OPSEAE();
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append("SELECT BSNO,BSSTATUS,FEESTATUS from op_seae where CUSTNO=@CUSTNO");
             SqlDataAdapter da = new SqlDataAdapter(sb.ToString(), dbcon);
-            da.SelectCommand.Parameters.AddWithValue("@CUSTNO", MBLNO ?? "");
+            da.SelectCommand.Parameters.AddWithValue("@CUSTNO", CUSTNO ?? "");
             DataTable dt = new DataTable();
             da.Fill(dt);
             if (dt.Rows.Count > 0)

@@ -47,7 +47,7 @@ namespace JobCreateFee
                             foreach (string str in arr)
                             {
                                 if (str.Length < 3) { continue; }
-                                string strtype = str.Substring(0, 3); ;
+                                string strtype = str.Substring(0, 3);
                                 // With several UCM segments the last one wins, since strbh is
                                 // overwritten each time.
                                 if (strtype == "UCM")

@@ -93,8 +93,8 @@ namespace JobCreateFee
                         try
                         {
                             FileInfo ediFileinfo = new FileInfo(ediFile);
-                            string ediConent = File.ReadAllText(ediFile);
-                            string[] edilist = ediConent.Split('\'');
+                            string ediContent = File.ReadAllText(ediFile);
+                            string[] edilist = ediContent.Split('\'');
                             string bm = "", ctn = "",tmp="";
          
                             log.Debug("文件名" + ediFileinfo.Name);
@@ -102,8 +102,8 @@ namespace JobCreateFee
                             {
                                 if (elem.Length < 10) continue;
                                 log.Debug(elem??"");
-                                string en = elem.TrimStart().Substring(0, 3);
-                                if (en == "RFF")
+                                string strtype = elem.TrimStart().Substring(0, 3);
+                                if (strtype == "RFF")
                                 {
                                     log.Debug("RFF"+elem);
                                     string[] conditions = elem.Split('+');

@@ -29,9 +29,6 @@ namespace JobCreateFee
                 string DjyFeeCompanyCode = context.JobDetail.JobDataMap.GetString("DjyFeeCompanyCode");
                 string DjyReturnFeeUrl = context.JobDetail.JobDataMap.GetString("DjyReturnFeeUrl");
                 int RequestTimeout = Convert.ToInt32(context.JobDetail.JobDataMap.GetString("RequestTimeout"));
-				
-				long dtime_stamp = DataTableToJsonHelper.ConvertDateTimeToInt(System.DateTime.Now);
-
                 //扣费用户名
                 string KFCUSTCODE = context.JobDetail.JobDataMap.GetString("KFCUSTCODE");
                 //扣费用户APPKEY
@@ -51,8 +48,6 @@ namespace JobCreateFee
                 List<JsonFeeResponse> Responselist = JsonConvert.DeserializeObject<List<JsonFeeResponse>>(result);
                 if (Responselist != null && Responselist.Count > 0)
                 {
-                    List<JsonFeeResponse> Responselist2 = Responselist;
-
                     List<feeback> feebackli = new List<feeback>();
                     String sql = "";
                     try
@@ -60,7 +55,7 @@ namespace JobCreateFee
                         using (SqlConnection oCon = new SqlConnection(constring))
                         {
                             oCon.Open();
-                            foreach (JsonFeeResponse res in Responselist2)
+                            foreach (JsonFeeResponse res in Responselist)
                             {
                                 try
                                 {
@@ -114,8 +109,7 @@ namespace JobCreateFee
                                             // nor charged again.
                                             if (!GETINVNOISUSE(opseae.BSNO, res.INVOICE_NO, oCon))
                                             {
-                                                List<DJYFEE> djyli = res.DATA;
-                                                foreach (DJYFEE dj in djyli)
+                                                foreach (DJYFEE dj in res.DATA)
                                                 {
                                                     // Zero or negative amounts are not written; a blank
                                                     // or non-numeric AMOUNT throws, so the bill is
@@ -130,7 +124,7 @@ namespace JobCreateFee
                                                         if (currency == "CNY") currency = "RMB";
                                                         string feename = GETFEENAME(dj.FEECODE.Replace("'","").Replace(",", "").Replace(".", ""), oCon,currency);
                                                         Decimal exrate = 1;
-                                                        string sumprice2 = dj.AMOUNT;
+                                                        string Amount = dj.AMOUNT;
                                                         string Quantity = dj.COUNT;
                                                         if (currency != "RMB")
                                                         {
@@ -142,10 +136,10 @@ namespace JobCreateFee
                                                             {
                                                                 if (!string.IsNullOrEmpty(dj.AMOUNT_USD) && dj.AMOUNT_USD != "0")
                                                                 {
-                                                                    sumprice2 = dj.AMOUNT_USD;
+                                                                    Amount = dj.AMOUNT_USD;
                                                                     currency = "USD";
                                                                     Quantity = "1";
-                                                                    Price = sumprice2;
+                                                                    Price = Amount;
                                                                 }
                                                             }
                                                             // Reached for every non-RMB currency, including ones
@@ -177,7 +171,7 @@ namespace JobCreateFee
                                                         // convert into the column types.
                                                         oda.Parameters.AddWithValue("@UNITPRICE", Price);
                                                         oda.Parameters.AddWithValue("@QUANTITY", Quantity.Replace(",", ""));
-                                                        oda.Parameters.AddWithValue("@AMOUNT", sumprice2.Replace(",", ""));
+                                                        oda.Parameters.AddWithValue("@AMOUNT", Amount.Replace(",", ""));
                                                         oda.Parameters.AddWithValue("@CURRENCY", currency ?? "");
                                                         oda.Parameters.AddWithValue("@EXCHANGERATE", exrate);
                                                         oda.Parameters.AddWithValue("@ENTEROPERATOR", ENTEROPERATOR ?? "");
@@ -243,9 +237,9 @@ namespace JobCreateFee
                         //传送反馈回CMA端 通知操作已完成
                         if (feebackli.Count != 0)
                         {
-                            log.Debug("上传数据：" + JsonConvert.SerializeObject(feebackli.ToList()));
-                            string result3 = WebRequestHelper.DoPost(DjyReturnFeeUrl, JsonConvert.SerializeObject(feebackli.ToList()), RequestTimeout * 1000);
-                            log.Debug("数据返回2：" + result3);
+                            log.Debug("上传数据：" + JsonConvert.SerializeObject(feebackli));
+                            string result2 = WebRequestHelper.DoPost(DjyReturnFeeUrl, JsonConvert.SerializeObject(feebackli), RequestTimeout * 1000);
+                            log.Debug("数据返回2：" + result2);
                         }
 
                     }

@@ -32,19 +32,16 @@ namespace JobCreateFee
                 // RequestTimeout is read in seconds and multiplied by 1000 for both POST calls; a
                 // missing or non-numeric value throws and is logged by the outer catch.
                 int timeoutsecond = Convert.ToInt32(context.JobDetail.JobDataMap.GetString("RequestTimeout"));
-                Int64 timestamp = DataTableToJsonHelper.ConvertDateTimeToInt(DateTime.Now);
                 Dictionary<string, string> CustomerReturnList = new Dictionary<string, string>();
                 CustomerReturnList.Add("compid", DjyFeeCompanyCode);
                 log.Debug("获取数据");
-                string ReturnData = WebRequestHelper.DoPost(DjyReqFeeUrl, (IDictionary<string, string>)CustomerReturnList, timeoutsecond * 1000);
+                string ReturnData = WebRequestHelper.DoPost(DjyReqFeeUrl, CustomerReturnList, timeoutsecond * 1000);
                 log.Debug("数据返回：" + ReturnData);
                 List<JsonFeeResponse> Fees = JsonConvert.DeserializeObject<List<JsonFeeResponse>>(ReturnData);
                 // A null or empty list skips all database work and sends nothing back, so the
                 // service gets no results for this run.
                 if (Fees != null && Fees.Count > 0)
                 {
-
-                    List<JsonFeeResponse> FEELIST = Fees;
                     List<feeback> fbklst = new List<feeback>();
                     string inssql = "";
                     // A record that fails is rolled back and reported as failed below; any other
@@ -56,7 +53,7 @@ namespace JobCreateFee
                             //检索运输业务一票一号是否存在；存在后再判断财务状态是否录入，如果没有提交则判断是否需要插入
                             dbcon.Open();
 
-                            foreach (JsonFeeResponse model in FEELIST)
+                            foreach (JsonFeeResponse model in Fees)
                             {
                                 try
                                 {
@@ -75,7 +72,7 @@ namespace JobCreateFee
                                         // If any carrier payable other than the container pickup fee
                                         // has left entry status, the record is refused rather than
                                         // mixed with submitted fees.
-                                        if (!GETCARRIERFEEUSD(opseae.BSNO, dbcon))
+                                        if (!GETCARRIERFEEISUSE(opseae.BSNO, dbcon))
                                         {
                                             #region MyRegion
                                             // A non-empty CANCEL_NO makes the record a cancellation of
@@ -122,9 +119,7 @@ namespace JobCreateFee
                                                 // for it.
                                                 if (!GETINVNOISUSE(opseae.BSNO, model.INVOICE_NO, dbcon))
                                                 {
-                                                    List<DJYFEE> FEEDATALIST = model.DATA;
-
-                                                    foreach (DJYFEE fee in FEEDATALIST)
+                                                    foreach (DJYFEE fee in model.DATA)
                                                     {
                                                         // Zero or negative amounts are not inserted. A blank
                                                         // or non-numeric AMOUNT throws here, so the record
@@ -252,8 +247,8 @@ namespace JobCreateFee
                         // handled.
                         if (fbklst.Count != 0)
                         {
-                            log.Debug("上传数据：" + JsonConvert.SerializeObject(fbklst.ToList()));
-                            string ReturnData1 = WebRequestHelper.DoPost(DjyReturnFeeUrl, JsonConvert.SerializeObject(fbklst.ToList()), timeoutsecond * 1000);
+                            log.Debug("上传数据：" + JsonConvert.SerializeObject(fbklst));
+                            string ReturnData1 = WebRequestHelper.DoPost(DjyReturnFeeUrl, JsonConvert.SerializeObject(fbklst), timeoutsecond * 1000);
                             log.Debug("数据返回2：" + ReturnData1);
                         }
                     }
@@ -307,7 +302,7 @@ namespace JobCreateFee
         /// True when any carrier payable other than the container pickup fee on this shipment has a
         /// status other than entry status.
         /// </summary>
-        static public bool GETCARRIERFEEUSD(string BSNO, SqlConnection dbcon)
+        static public bool GETCARRIERFEEISUSE(string BSNO, SqlConnection dbcon)
         {
             bool returnValue = false;
             StringBuilder strSql = new StringBuilder();
@@ -447,8 +442,7 @@ namespace JobCreateFee
         /// </summary>
         public static decimal GetUsdExrate(SqlConnection dbcon, string curr)
         {
-            decimal dzexrate;
-            dzexrate = 0;
+            decimal dzexrate = 0;
             if (curr == "USD")
             {
                 StringBuilder strSql1 = new StringBuilder();

@@ -107,10 +107,8 @@ namespace JobCreateFee
                                             int index = 1;
                                             string ShippingType = "S";
                                             int PKGS = 0;
-                                            decimal KGS;
-                                            KGS = 0;
-                                            decimal CBM;
-                                            CBM = 0;
+                                            decimal KGS = 0;
+                                            decimal CBM = 0;
                                             string ServiceContract = "";
                                             string Comment = "";
                                             string Vessel = "";
@@ -313,10 +311,10 @@ namespace JobCreateFee
                                             string CTNSTR = "";
                                             string CTNTYPESTR = "";
                                             int teu = 0;
-                                            int num1 = 0;
-                                            int num2 = 0;
-                                            int num3 = 0;
-                                            int num4 = 0;
+                                            int iCntr20count = 0;
+                                            int iCntr40Count = 0;
+                                            int iCntr40hqCount = 0;
+                                            int iCntr45hqCount = 0;
                                             // This builds the container summary text, such as
                                             // "20GP*2 40HC*1", in first-seen group order. It also
                                             // builds the total TEU and the per-size counts.
@@ -337,57 +335,57 @@ namespace JobCreateFee
                                                 if (Ctn.CTNALL == "20GP")
                                                 {
                                                     CTNTYPESTR = CTNTYPESTR + ",箱型1=" + Ctn.CtnNum.ToString();
-                                                    num1 = num1 + Ctn.CtnNum;
+                                                    iCntr20count = iCntr20count + Ctn.CtnNum;
                                                 }
                                                 if (Ctn.CTNALL == "20RF")
                                                 {
                                                     CTNTYPESTR = CTNTYPESTR + ",箱型2=" + Ctn.CtnNum.ToString();
-                                                    num1 = num1 + Ctn.CtnNum;
+                                                    iCntr20count = iCntr20count + Ctn.CtnNum;
                                                 }
                                                 if (Ctn.CTNALL == "40GP")
                                                 {
                                                     CTNTYPESTR = CTNTYPESTR + ",箱型3=" + Ctn.CtnNum.ToString();
-                                                    num2 = num2 + Ctn.CtnNum;
+                                                    iCntr40Count = iCntr40Count + Ctn.CtnNum;
                                                 }
                                                 if (Ctn.CTNALL == "40RF")
                                                 {
                                                     CTNTYPESTR = CTNTYPESTR + ",箱型4=" + Ctn.CtnNum.ToString();
-                                                    num2 = num2 + Ctn.CtnNum;
+                                                    iCntr40Count = iCntr40Count + Ctn.CtnNum;
                                                 }
                                                 if (Ctn.CTNALL == "40RH")
                                                 {
                                                     CTNTYPESTR = CTNTYPESTR + ",箱型5=" + Ctn.CtnNum.ToString();
-                                                    num3 = num3 + Ctn.CtnNum;
+                                                    iCntr40hqCount = iCntr40hqCount + Ctn.CtnNum;
                                                 }
                                                 if (Ctn.CTNALL == "45HC")
                                                 {
                                                     CTNTYPESTR = CTNTYPESTR + ",箱型6=" + Ctn.CtnNum.ToString();
-                                                    num4 = num4 + Ctn.CtnNum;
+                                                    iCntr45hqCount = iCntr45hqCount + Ctn.CtnNum;
                                                 }
                                                 if (Ctn.CTNALL == "40HC")
                                                 {
                                                     CTNTYPESTR = CTNTYPESTR + ",箱型7=" + Ctn.CtnNum.ToString();
-                                                    num3 = num3 + Ctn.CtnNum;
+                                                    iCntr40hqCount = iCntr40hqCount + Ctn.CtnNum;
                                                 }
                                                 if (Ctn.CTNALL == "45HQ")
                                                 {
                                                     CTNTYPESTR = CTNTYPESTR + ",箱型8=" + Ctn.CtnNum.ToString();
-                                                    num4 = num4 + Ctn.CtnNum;
+                                                    iCntr45hqCount = iCntr45hqCount + Ctn.CtnNum;
                                                 }
                                                 if (Ctn.CTNALL == "40FR")
                                                 {
                                                     CTNTYPESTR = CTNTYPESTR + ",箱型9=" + Ctn.CtnNum.ToString();
-                                                    num2 = num2 + Ctn.CtnNum;
+                                                    iCntr40Count = iCntr40Count + Ctn.CtnNum;
                                                 }
                                             }
                                             // These totals are always appended, even when no group
                                             // matched a recognised type, so they are written as
                                             // zero in that case.
                                             CTNTYPESTR = CTNTYPESTR + ",箱TEU=" + teu.ToString();
-                                            CTNTYPESTR = CTNTYPESTR + ",合计20=" + num1.ToString();
-                                            CTNTYPESTR = CTNTYPESTR + ",合计40=" + num2.ToString();
-                                            CTNTYPESTR = CTNTYPESTR + ",合计40H=" + num3.ToString();
-                                            CTNTYPESTR = CTNTYPESTR + ",合计45=" + num4.ToString();
+                                            CTNTYPESTR = CTNTYPESTR + ",合计20=" + iCntr20count.ToString();
+                                            CTNTYPESTR = CTNTYPESTR + ",合计40=" + iCntr40Count.ToString();
+                                            CTNTYPESTR = CTNTYPESTR + ",合计40H=" + iCntr40hqCount.ToString();
+                                            CTNTYPESTR = CTNTYPESTR + ",合计45=" + iCntr45hqCount.ToString();
                                             // Each container is inserted as its own row with 数量
                                             // fixed at 1. Pkgs, Kgs and Cbm are the values summed
                                             // across that container's booking rows.

@@ -119,7 +119,6 @@ namespace JobCreateFee
 
         public static string GetBsNo(string MBLNO, SqlConnection dbcon)
         {
-            List<MsChFee> msLst = new List<MsChFee>();
             StringBuilder strSql = new StringBuilder();
             strSql.Append("SELECT 编号 from t_op_seae where 业务类型='普通货' and 订舱单号=@mblno");
             string retstr = "";
@@ -214,11 +213,11 @@ namespace JobCreateFee
         {
             Int32 parameterId = 175;
             string retStr = "\\\\203.0.113.10\\data";
-            string strSql = "select 参数值 from t_sys_parameters_value where VL_ID=175";
+            string strSql = "select 参数值 from t_sys_parameters_value where VL_ID=" + parameterId;
             if (dbcon.State != ConnectionState.Open) dbcon.Open();
             try
             {
-                SqlDataAdapter adapterop = new SqlDataAdapter(strSql.ToString(), dbcon);
+                SqlDataAdapter adapterop = new SqlDataAdapter(strSql, dbcon);
                 DataTable dtop = new DataTable();
                 adapterop.Fill(dtop);
                 if (dtop.Rows.Count > 0)
@@ -322,7 +321,7 @@ namespace JobCreateFee
                 DataTable dt;
                 int nFID;
                 
-                string Nassip = GetNassServerPath(dbcon);
+                string NassPath = GetNassServerPath(dbcon);
                 //初始化挂单类型
                 string sqlpd = string.Format("select * from [t_op_file] where 编号='{0}'", bsno);
                 dt = QueryTable(sqlpd, dbcon);
@@ -368,15 +367,12 @@ namespace JobCreateFee
 
                 if (File.Exists(filename_src))
                 {
-                    FileInfo fileinfo = new FileInfo(filename_src);
-                    Double filelen = fileinfo.Length;
-
                     nFID = int.Parse(dt.Rows[0]["FID"].ToString());
 
                     try
                     {
                         log.Debug("开始上传NASS");
-                        if (UpLoadProFile(filename_src, Nassip, "user", "user", mainNo, bsno, nFID, filetype, dbcon, connStrFile, out guadanPath, isAddMblNoAsFilePre))
+                        if (UpLoadProFile(filename_src, NassPath, "user", "user", mainNo, bsno, nFID, filetype, dbcon, connStrFile, out guadanPath, isAddMblNoAsFilePre))
                         {
                             //修改相应表的大小
                             updateGuadanFilecount(nFID, bsno, dbcon,connStrFile);
@@ -414,8 +410,8 @@ namespace JobCreateFee
             string fileName = Path.GetFileName(filename_src);
    
             string extension = Path.GetExtension(fileName);
-            bool issus = true;
-            if (issus)
+            bool isSuccess = true;
+            if (isSuccess)
             {
                 DirectoryInfo dir = new DirectoryInfo(RemotePathName);
                 string mm = DateTime.Today.ToString("yyyyMM");
@@ -456,8 +452,7 @@ namespace JobCreateFee
                 log.Debug("开始上传NASS路径" + newpath);
                 
                 //copy文件到远程
-                string filename_ftp = ftppath;
-                Transport(filename_src, filename_ftp, fileName);
+                Transport(filename_src, ftppath, fileName);
             }
             else
             {
@@ -512,9 +507,8 @@ namespace JobCreateFee
                 newpath = "";
                 string fileName = Path.GetFileName(filename_src);
                 string extension = Path.GetExtension(fileName);
-                bool issus1 = false;
-                issus1 = connectState(RemotePathName, Users, pw);
-                if (issus1)
+                bool isConnected = connectState(RemotePathName, Users, pw);
+                if (isConnected)
                 {
                     DirectoryInfo dir = new DirectoryInfo(RemotePathName);
                     if (!string.IsNullOrEmpty(extPath))
@@ -567,8 +561,7 @@ namespace JobCreateFee
                     newpath = ftppath + "\\" + fileName;
 
                     //copy文件到远程
-                    string filename_ftp = ftppath;
-                    Transport(filename_src, filename_ftp, fileName);
+                    Transport(filename_src, ftppath, fileName);
                     bl = true;
                 }
                 else { bl = false; }

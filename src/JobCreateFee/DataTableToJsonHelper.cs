@@ -59,11 +59,9 @@ namespace JobCreateFee
         /// <returns>long</returns>
         public static long ConvertDateTimeToInt(System.DateTime time)
         {
-            long intResult = 0;
             // 621356256000000000 ticks is the epoch plus 8 hours, so the input is read as UTC+8
             // wall time. Integer division drops sub-second ticks.
-            intResult = (time.Ticks - 621356256000000000) / 10000000;
-            return intResult;
+            return (time.Ticks - 621356256000000000) / 10000000;
         }
 
 
@@ -91,11 +89,10 @@ namespace JobCreateFee
         //32位加密
         public static string ToMd5(this string password)
         {
-            string str = password;
             string cl = "";
             MD5 md5 = MD5.Create();
             // Input is hashed as UTF-8, and null input throws.
-            byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(str));
+            byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(password));
             for (int i = 0; i < s.Length; i++)
             {
                 // "x2" gives two lowercase hex digits per byte, so the result is always 32

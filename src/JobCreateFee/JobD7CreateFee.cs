@@ -65,7 +65,6 @@ namespace JobCreateFee
                             // QuerySql, so QuerySql must also start with AND or be empty.
                             string sfeeTemplateAuto = CreateSql(temp.FA_ID, dbcon);
                             StringBuilder strCustSql = new StringBuilder();
-                            strCustSql.Clear();
                             strCustSql.Append("select B.BSNO,B.MBLNO,B.CUSTOMERNAME,B.CARRIER,B.FORWARDER,B.CUSTOMSER,B.SHIPAGENCY,B.YARD,B.TRUCKER,B.AGENTID ");
                             strCustSql.Append(" from v_op_bs B where ISNULL(FEESTATUS,0)=0   ");
                             // A template with a fee group is marked per group and fee type, so any
@@ -258,8 +257,7 @@ namespace JobCreateFee
                                     // The formula names units in brackets, for example "[尺码]*10".
                                     // Each bracketed unit is replaced by the order's quantity, so
                                     // a CBM of 2.5 turns it into "2.5*10", which gives 25.
-                                    string formulastr;             //公式
-                                    formulastr = FeeTempDetail.UNITPRICEDESCRPTION;
+                                    string formulastr = FeeTempDetail.UNITPRICEDESCRPTION;             //公式
                                     // Each quantity is inserted using decimal.ToString under the
                                     // current culture. The resulting text must be something
                                     // DataTable.Compute can parse.
@@ -394,9 +392,9 @@ namespace JobCreateFee
                                 string FEEDESCRIPTION = "";
                                 // The description is matched on the exact fee name. When no fee
                                 // matches, it stays "".
-                                FeeTypeRefModel comboxmodel = FeeCodeList.Find(x => x.Name == FeeTempDetail.FEENAME);
-                                if (comboxmodel != null)
-                                    FEEDESCRIPTION = comboxmodel.Description;
+                                FeeTypeRefModel feeTypeModel = FeeCodeList.Find(x => x.Name == FeeTempDetail.FEENAME);
+                                if (feeTypeModel != null)
+                                    FEEDESCRIPTION = feeTypeModel.Description;
 
                                 // Numeric values are concatenated in their ToString form under the
                                 // current culture. Text values go through parameters.
@@ -467,9 +465,7 @@ namespace JobCreateFee
             }
 
             // This method always returns an empty string.
-            string REMARK = "";
-
-            return REMARK;
+            return "";
         }
 
 
@@ -484,7 +480,6 @@ namespace JobCreateFee
             // The clause starts with " and 1=1 ", so a template with no conditions adds no filter.
             // Each condition adds " AND field op value".
             string sqlwhere = " and 1=1 ";
-            List<MsChFee> MsChFee = new List<MsChFee>();
             StringBuilder strChSql = new StringBuilder();
             strChSql.Append("SELECT C.*");
             strChSql.Append(",q.FIELDCNAME,q.FIELDTYPE");

@@ -1,7 +1,7 @@
 namespace JobAutoCreateFee.Model
 {
     /// <summary>
-    /// Stored audio file record; every field, including create_time, is kept as text.
+    /// Waybill file found by the crawl service; every field, including create_time, is kept as text.
     /// </summary>
     public class details
     {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using System.Data.OleDb;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 using log4net;

@@ -1,4 +1,3 @@
-using System.Data.OleDb;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 using log4net;

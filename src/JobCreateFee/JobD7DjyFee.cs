@@ -353,19 +353,19 @@ namespace JobCreateFee
             oda.SelectCommand.Parameters.AddWithValue("@FEECODE", FEECODE ?? "");
             DataTable dt = new DataTable();
             oda.Fill(dt);
-            String permission = "";
+            String NAME = "";
             if (dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
                 {
-                    permission = row["FEENAME"].ToString();
+                    NAME = row["FEENAME"].ToString();
                 }
             }
-            if (string.IsNullOrEmpty(permission))
+            if (string.IsNullOrEmpty(NAME))
             {
-                permission = FEECODE;
+                NAME = FEECODE;
             }
-            return permission;
+            return NAME;
         }
 
         //2019-03-09 大简云编码为客户编码
@@ -378,19 +378,19 @@ namespace JobCreateFee
             oda.SelectCommand.Parameters.AddWithValue("@CUSTCODE", CUSTCODE ?? "");
             DataTable dt = new DataTable();
             oda.Fill(dt);
-            String permission = "";
+            String CUSTNAME = "";
             if (dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
                 {
-                    permission = row["CUST"].ToString();
+                    CUSTNAME = row["CUST"].ToString();
                 }
             }
-            if (string.IsNullOrEmpty(permission))
+            if (string.IsNullOrEmpty(CUSTNAME))
             {
-                permission = CUSTCODE;
+                CUSTNAME = CUSTCODE;
             }
-            return permission;
+            return CUSTNAME;
         }
 
 
@@ -464,9 +464,9 @@ namespace JobCreateFee
         /// <returns></returns>
         public bool DeductionFee(string _Guid,string _MBLNO,string custname,string custkey,string userid,string djyurl,string bsType = "7")
         {
-            long ftamp = DateTimeExtension.ToTimeStamp(DateTime.Now);
+            long timestamp = DateTimeExtension.ToTimeStamp(DateTime.Now);
             string reqID = Guid.NewGuid().ToString();
-            string signatures = string.Format("{0}{1}expend{2}0{3}{4}{5}{6}", reqID, custname, bsType, _Guid, _MBLNO, ftamp, custkey);
+            string signatures = string.Format("{0}{1}expend{2}0{3}{4}{5}{6}", reqID, custname, bsType, _Guid, _MBLNO, timestamp, custkey);
             var recordModel = new
             {
                 reqId = reqID,
@@ -474,7 +474,7 @@ namespace JobCreateFee
                 command = "expend",
                 type = bsType,
                 amount ="0",
-                timestamp = ftamp,
+                timestamp = timestamp,
                 signatures = signatures.ToMd5(),
                 data = new
                 {

@@ -304,11 +304,11 @@ namespace JobCreateFee
                                                         Ctn bsCtnCount = BsCtnCountList.Find(x => x.CTNALL == NewCtn.CTNALL);
                                                         if (bsCtnCount == null)
                                                         {
-                                                            Ctn NewCtn2 = new Ctn();
-                                                            NewCtn2.CTNALL = NewCtn.CTNALL;
-                                                            NewCtn2.CtnNum = 1;
-                                                            NewCtn2.Teu = NewCtn.Teu;
-                                                            BsCtnCountList.Add(NewCtn2);
+                                                            Ctn GroupCtn = new Ctn();
+                                                            GroupCtn.CTNALL = NewCtn.CTNALL;
+                                                            GroupCtn.CtnNum = 1;
+                                                            GroupCtn.Teu = NewCtn.Teu;
+                                                            BsCtnCountList.Add(GroupCtn);
                                                         }
                                                         else
                                                         {

@@ -43,7 +43,6 @@ namespace JobCreateFee
                             // below strips them before the tag is checked.
                             string[] arr = data.Split('\'');
                             string strbh = "";//业务编号
-                            string boxnumbertype = "";
                             log.Debug("文件名" + fileinfo.Name );
                             foreach (string str in arr)
                             {

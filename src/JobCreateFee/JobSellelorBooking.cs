@@ -111,10 +111,10 @@ namespace JobCreateFee
                                 // null, the booking has no container rows.
                                 if(tmpCntData==null) tmpCntData=book.containerDTOS ?? new List<JsonCtn>();
 
-                                string ctnStr = "";
-                                string ctnStr1 = "";
+                                string ventilate = "";
+                                string temperature = "";
 
-                                string ctn_T_DU = "";
+                                string temperatureUnit = "";
                                 //必须给空字符串
                                 if(string.IsNullOrEmpty(book.senderName)) book.senderName="";
                                 if(string.IsNullOrEmpty(book.scope)) book.scope="";
@@ -201,17 +201,17 @@ namespace JobCreateFee
 
                                     // These are overwritten on every container, so only the last
                                     // container's ventilation and temperature reach the order row.
-                                    ctnStr = ctn.ventilate;
-                                    if (string.IsNullOrEmpty(ctnStr)) ctnStr = "";
+                                    ventilate = ctn.ventilate;
+                                    if (string.IsNullOrEmpty(ventilate)) ventilate = "";
 
-                                    ctnStr1 = ctn.temperature;
-                                    if (string.IsNullOrEmpty(ctnStr1)) ctnStr1 = "";
+                                    temperature = ctn.temperature;
+                                    if (string.IsNullOrEmpty(temperature)) temperature = "";
 
-                                    // Any unit other than CEL or FAH leaves ctn_T_DU unchanged. It
+                                    // Any unit other than CEL or FAH leaves temperatureUnit unchanged. It
                                     // keeps the value from an earlier container, or stays "" if
                                     // none matched.
-                                    if (ctn.temperatureUnit == "CEL") ctn_T_DU = "C";
-                                    if (ctn.temperatureUnit == "FAH") ctn_T_DU = "F";
+                                    if (ctn.temperatureUnit == "CEL") temperatureUnit = "C";
+                                    if (ctn.temperatureUnit == "FAH") temperatureUnit = "F";
                                 }
                                 //保存主数据
                                 string orderSql = "insert into op_seaeorder (BSNO,ORSTATUS,BSDATE,MBLNO,CUSTOMERNAME,SHIPPER,CONSIGNEE,NOTIFYPARTY,CARRIER,VESSEL,VOYNO,ETD,PlACERECEIPT,PORTLOADID,PORTLOAD,PORTDISCHARGEID,PORTDISCHARGE,PLACEDELIVERYID,PLACEDELIVERY,DESTINATIONID,DESTINATION,NOBILL,ISSUETYPE,ISSUEDATE,ISSUEPLACE,BLFRT,PREPARDAT,PAYABLEAT,SERVICE,MARKS,NOPKGS,DESCRIPTION,GOODSNAME,GROSSWEIGHT,MEASUREMENT,PKGS,KINDPKGS,KGS,CBM,TOTALNO,CNTRTOTAL,INPUTBY,INVNO,CARGOID,DCLASS,DUNNO,REEFERF,TEMPID,TEMPSET,TEMPMAX,TEMPMIN,CUSTOMSNUM,REMARK,DPAGE,DLABEL,LANE,SERVICECONTRACTNO,CUSTNO,CUSTATTN,CUSTTEL,BLTYPE)";
@@ -277,9 +277,9 @@ namespace JobCreateFee
                                 orderComm.Parameters.AddWithValue("@kgs", book.grossWeight);
                                 orderComm.Parameters.AddWithValue("@cbm", book.volume);
                                 orderComm.Parameters.AddWithValue("@cargoId", tmpType);
-                                orderComm.Parameters.AddWithValue("@reeferF", ctnStr);
-                                orderComm.Parameters.AddWithValue("@tempId", ctn_T_DU);
-                                orderComm.Parameters.AddWithValue("@tempSet", ctnStr1);
+                                orderComm.Parameters.AddWithValue("@reeferF", ventilate);
+                                orderComm.Parameters.AddWithValue("@tempId", temperatureUnit);
+                                orderComm.Parameters.AddWithValue("@tempSet", temperature);
                                 orderComm.Parameters.AddWithValue("@remark", book.bookingComment);
                                 orderComm.Parameters.AddWithValue("@lane", book.airLine);
                                 orderComm.Parameters.AddWithValue("@serviceContractNo", book.protocol);
